@@ -39,7 +39,7 @@ public class CardsService
     public List<CardInfo> DroppableCards { get; private set; }
     private UserInfo UserInfo { get; set; }
 
-    public static void Init(UserInfo userInfo, bool sync)
+    public static void Init(UserInfo userInfo, bool sync = true)
     {
         if (_Instance == null || !_Instance.InitDone)
         {
@@ -401,13 +401,3 @@ public class CardsService
     }
 
 }
- public class CardData
-    {
-        public CardData(string id, int foundCount)
-        {
-            ID = id;
-            FoundCount = foundCount;
-        }
-        public string ID { get; set; }
-        public int FoundCount { get; set; }
-    }

@@ -1103,14 +1103,14 @@ public class GameController : MonoBehaviour, OverlayObserver {
 	private IEnumerator HandleKilledPridalix() {
 		yield return null;
 		if(ApplicationModel.UserInfo.Mode != UserInfo.LoginMode.Manual){
-			AchievementsService.Instance.ReportPridalixKill ();
+			AchievementsService.Instance.ReportBloodironyKill ();
 		}
 	}
 
 	private IEnumerator HandleSawPridalix() {
 		yield return null;
 		if(ApplicationModel.UserInfo.Mode != UserInfo.LoginMode.Manual){
-			AchievementsService.Instance.ReportSawPridalix ();
+			AchievementsService.Instance.ReportSawBloodirony ();
 		}
 	}
 

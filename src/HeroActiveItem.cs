@@ -19,7 +19,7 @@ public class HeroActiveItem : MonoBehaviour {
         }
 
         // The item fires only in the Ground phase; taps in other phases still update the timer.
-        if (doubleTap && GameController.Instance.CurrentGamePhase == GamePhase.Ground) {
+        if (doubleTap && GameController.Instance.CurrentGamePhase == GamePhase.Playing) {
             HeroController.Instance.TriggerActiveItem();
         }
     }

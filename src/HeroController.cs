@@ -211,7 +211,7 @@ public class HeroController : HitIndicatorBase
     /// </summary>
     public void TriggerActiveItem()
     {
-        if (!HeroHealth.IsDead && GameController.Instance.CurrentGamePhase == GamePhase.Run && LootedActiveItem != null)
+        if (!HeroHealth.IsDead && GameController.Instance.CurrentGamePhase == GamePhase.Playing && LootedActiveItem != null)
         {
             if (LootedActiveItem.IsTriggerable())
             {
@@ -235,7 +235,7 @@ public class HeroController : HitIndicatorBase
         if (IsPendingActiveItemHint)
         {
             // must not trigger before bossfight is won (when message is displayed)
-            if (GameController.Instance.CurrentGamePhase == GamePhase.Run
+            if (GameController.Instance.CurrentGamePhase == GamePhase.Playing
                 && !GameController.Instance.IsPostBossPhase)
             {
                 Instance.ShowSpeechBubble(GeneralConfig.Config.GetActiveItemHintTxt(), 0, 5, false);
@@ -245,7 +245,7 @@ public class HeroController : HitIndicatorBase
 
         if (!HeroHealth.IsDead)
         {
-            if (GameController.Instance.CurrentGamePhase == GamePhase.Run
+            if (GameController.Instance.CurrentGamePhase == GamePhase.Playing
                 || GameController.Instance.CurrentGamePhase == GamePhase.PreTauntScene
                 || GameController.Instance.CurrentGamePhase == GamePhase.PostTauntScene)
             {
@@ -260,7 +260,7 @@ public class HeroController : HitIndicatorBase
     /// </summary>
     void HandleTriggerActiveItem()
     {
-        if (GameController.Instance.CurrentGamePhase == GamePhase.Run)
+        if (GameController.Instance.CurrentGamePhase == GamePhase.Playing)
         {
             // check keypress
             if (Input.GetMouseButtonDown(1))

@@ -229,7 +229,7 @@ public class HeroShoot : MonoBehaviour
         while (true) {
 
             if (
-                GameController.Instance.CurrentGamePhase == GameController.GamePhase.Running && 
+                GameController.Instance.CurrentGamePhase == GamePhase.Playing && 
                 !HeroController.Instance.HeroHealth.IsDead &&
                 IsDefaultShooting && GameController.Instance.IsFirePressed()) 
             {

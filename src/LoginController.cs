@@ -46,7 +46,7 @@ public class LoginController : MonoBehaviour
                         {
                             // UserExists is treated as success: the backend already has this Steam
                             // account, so it is used as a sign-in.
-                            if (error == BackendService.ErrorType.None || error == BackendService.ErrorType.UserExists)
+                            if (error == BackendService.ErrorType.OK || error == BackendService.ErrorType.UserExists)
                             {
                                 socialRegisterSuccess();
                             }
@@ -81,7 +81,7 @@ public class LoginController : MonoBehaviour
                             string steamUsername = Steamworks.SteamFriends.GetPersonaName();
                             SaveSocialUserInfo(Steamworks.SteamUser.GetSteamID().GetAccountID().ToString(), GetRightLoginMode(), steamUsername, delegate (BackendService.ErrorType callbackError)
                             {
-                                if (callbackError == BackendService.ErrorType.None || callbackError == BackendService.ErrorType.UserExists)
+                                if (callbackError == BackendService.ErrorType.OK || callbackError == BackendService.ErrorType.UserExists)
                                 {
                                     socialRegisterSuccess();
                                 }
@@ -103,7 +103,7 @@ public class LoginController : MonoBehaviour
                             // Steam persona name and the session becomes online.
                             SaveSocialUserInfo(Steamworks.SteamUser.GetSteamID().GetAccountID().ToString(), GetRightLoginMode(), steamUsername, delegate(BackendService.ErrorType error)
                             {
-                                if (error == BackendService.ErrorType.None || error == BackendService.ErrorType.UserExists)
+                                if (error == BackendService.ErrorType.OK || error == BackendService.ErrorType.UserExists)
                                 {
                                     socialLoginSuccess();
                                 }
@@ -184,7 +184,7 @@ public class LoginController : MonoBehaviour
         UserService.Instance.SaveUserInfo(userName, mode, alias, delegate (int userID, BackendService.ErrorType error)
         {
             // if duplicate, save local and set LoggedIn
-            if (error == BackendService.ErrorType.None || error == BackendService.ErrorType.UserExists)
+            if (error == BackendService.ErrorType.OK || error == BackendService.ErrorType.UserExists)
             {
                 // Transfer playerStats file
                 // If the info for this userID is unavailable but is for the manual user, it's either a brand new account or no data has been saved in-game yet.
@@ -234,7 +234,7 @@ public class LoginController : MonoBehaviour
         UserService.Instance.SaveUserInfo(userName, mode, alias, delegate (int userID, BackendService.ErrorType error)
         {
             // if duplicate, save local and set LoggedIn
-            if (error == BackendService.ErrorType.None || error == BackendService.ErrorType.UserExists)
+            if (error == BackendService.ErrorType.OK || error == BackendService.ErrorType.UserExists)
             {
                 SaveUserPrefs(userID, userName, mode, alias);
                 SetUserInfo(userID, userName, mode, alias, true);

@@ -1035,7 +1035,7 @@ public class MenuScreenController : SceneController, OverlayObserver
         UserService.Instance.SaveUserInfo(userName, UserInfo.LoginMode.Manual, userName, (userID, error) =>
             {
                 nameChangeActivity.SetActive(false);
-                if( error == BackendService.ErrorType.NoError )
+                if( error == BackendService.ErrorType.OK )
                 {
                     PlayerPrefs.SetInt( "UserID", userID);
                     PlayerPrefs.SetString( "UserName", userName );

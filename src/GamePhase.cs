@@ -1,0 +1,13 @@
+/// <summary>
+/// The states of GameController during a run.
+/// </summary>
+public enum GamePhase
+{
+    Playing,
+    Pause,
+    PreTauntScene,
+    TauntScene,
+    PostTauntScene,
+    DeathScene,
+    FinalBossOutro
+}
