@@ -316,7 +316,7 @@ public class MenuScreenController : SceneController, OverlayObserver
             ));
 
             // The splash screen stays active until HideSplashScreen, which the login callbacks
-            // call. SplashScreenActive blocks back input in Update until it is cleared.
+            // call. SplashScreenActive blocks back input in Update until the splash hides.
             splashAnimator.gameObject.SetActive(true);   
            
             SplashScreenActive = true;
@@ -402,6 +402,7 @@ public class MenuScreenController : SceneController, OverlayObserver
     {
         yield return new WaitForSeconds(delay);
         splashAnimator.SetTrigger("hide");
+        SplashScreenActive = false;
     }
 
     private void HandleMenuSceneOpen()

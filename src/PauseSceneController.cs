@@ -16,11 +16,10 @@ public class PauseSceneController : SceneController
 
     public PassiveItemEntry ActiveItem { get; private set; }
 
-    public List<PassiveItemEntry> PassiveItems { get; private set; }
+    public List<PassiveItemEntry> PassiveItems { get; private set; } = new List<PassiveItemEntry>();
 
     void Awake()
     {
-        PassiveItems = new List<PassiveItemEntry>();
         Init();
     }
 

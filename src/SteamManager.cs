@@ -32,9 +32,9 @@ class SteamManager : MonoBehaviour
     {
         get
         {
-			// With nothing registered, a fresh component is created; its useSteam starts false, so
-			// it skips Steam setup.
-			return s_instance ?? new GameObject("SteamManager").AddComponent<SteamManager>();
+			// With nothing registered, a fresh component is created and kept; its useSteam starts
+			// false, so it skips Steam setup.
+			return s_instance ?? (s_instance = new GameObject("SteamManager").AddComponent<SteamManager>());
         }
     }
 

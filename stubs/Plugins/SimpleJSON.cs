@@ -88,7 +88,7 @@ namespace SimpleJSON
 			else items.Add(new KeyValuePair<string, JSONNode>(key, item));
 		}
 		public override IEnumerable<JSONNode> Children { get { return items.Select(kv => kv.Value); } }
-		public override string ToString() { return "{" + string.Join(",", items.Select(kv => Quote(kv.Key) + ":" + kv.Value)) + "}"; }
+		public override string ToString() { return "{" + string.Join(",", items.Select(kv => Quote(kv.Key) + ":" + kv.Value.ToString())) + "}"; }
 	}
 
 	public static class JSON

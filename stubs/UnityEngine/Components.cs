@@ -174,6 +174,7 @@ namespace UnityEngine
 		[NonSerialized] string state = "";
 		internal List<AnimationEvents.Entry> events = new List<AnimationEvents.Entry>();
 		public float speed = 1f;
+		void OnEnable() { AnimationEvents.Fire(this, "enter"); }
 		public bool GetBool(string name) { bool b; return bools.TryGetValue(name, out b) && b; }
 		public void SetBool(string name, bool value)
 		{

@@ -325,6 +325,7 @@ namespace UnityEngine.Headless
 		static object Convert(object v, Type t)
 		{
 			if (v == null || t.IsInstanceOfType(v)) return v;
+			if (t.IsEnum && v is string) return Enum.Parse(t, (string)v, true);
 			if (t == typeof(int) && v is float) return (int)Math.Round((float)v);
 			if (v is IConvertible && typeof(IConvertible).IsAssignableFrom(t)) return System.Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture);
 			if (t == typeof(Vector2) && v is Vector3) return (Vector2)(Vector3)v;

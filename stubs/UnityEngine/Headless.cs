@@ -139,7 +139,7 @@ namespace UnityEngine.Headless
 	/// (parameter, delay, method[, argument]) and sent to its GameObject when that parameter is set.</summary>
 	public static class AnimationEvents
 	{
-		public class Entry { public string parameter, method; public float delay; public object argument; }
+		public class Entry { public string parameter, method; public float delay; public object argument; public Action<GameObject> action; }
 		class Pending { public Animator animator; public Entry entry; public float due; }
 		static readonly List<Pending> pending = new List<Pending>();
 		static bool hooked;
@@ -147,6 +147,11 @@ namespace UnityEngine.Headless
 		public static void Add(Animator a, string parameter, float delay, string method, object argument = null)
 		{
 			a.events.Add(new Entry { parameter = parameter, delay = delay, method = method, argument = argument });
+		}
+		/// <summary>A clip that animates the object itself (for example its active flag).</summary>
+		public static void AddAction(Animator a, string parameter, float delay, Action<GameObject> action)
+		{
+			a.events.Add(new Entry { parameter = parameter, delay = delay, action = action });
 		}
 		internal static float Length(Animator a, string state)
 		{
@@ -165,6 +170,7 @@ namespace UnityEngine.Headless
 		static void Send(Animator a, Entry e)
 		{
 			if (!a || !a.gameObject.activeInHierarchy || !a.enabled) return;
+			if (e.action != null) { e.action(a.gameObject); return; }
 			Messages.Send(a.gameObject, e.method, e.argument, e.argument != null, false);
 		}
 		static void Tick()

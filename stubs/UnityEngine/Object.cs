@@ -92,7 +92,7 @@ namespace UnityEngine
 			bool wasLive = IsLive && activeInHierarchy;
 			active = value;
 			bool nowLive = IsLive && activeInHierarchy;
-			if (!wasLive && nowLive) Engine.Activate(this);
+			if (!wasLive && nowLive && !Engine.building) Engine.Activate(this);
 			else if (wasLive && !nowLive) Engine.Deactivate(this);
 		}
 
