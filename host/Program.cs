@@ -28,7 +28,6 @@ namespace Host
 			Engine.Scenes[3] = Prefabs.TauntSceneTest;
 			Prefabs.Register();
 			Engine.LoadScene(SceneNames[scene]);
-			Engine.Step();
 		}
 
 		static GameObject Find(string name)

@@ -1,16 +1,14 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class SettingsTests
+public class SettingsTests : Harness
 {
     [Fact]
-    public void SavedLanguageIsLoadedAndSwitchesTheTexts()
+    public void FirstRunSeedsDefaultsAndSavedLanguageIsLoaded()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "shooter-tests", Path.GetRandomFileName());
-        ApplicationModel.Settings.Load();
+        Start();
         Assert.Equal("en", ApplicationModel.Settings.Language);
         Assert.Equal("SETTINGS", I18N.Instance.Get("settings.header"));
 
@@ -20,5 +18,6 @@ public class SettingsTests
         Assert.Equal("de", PlayerPrefs.GetString("Language"));
         Assert.Equal(-10f, ApplicationModel.Settings.MusicVolume);
         Assert.Equal("EINSTELLUNGEN", I18N.Instance.Get("settings.header"));
+        Assert.Equal("KEY_NOT_FOUND (no.such.key)", I18N.Instance.Get("no.such.key"));
     }
 }

@@ -20,6 +20,7 @@ namespace UnityEngine.Headless
 		static float fixedAccum;
 		internal static int pendingScene = -1;
 		public static bool QuitRequested;
+		static bool quitSent;
 		/// <summary>Scene builders by build index; the host fills this.</summary>
 		public static readonly Dictionary<int, Action> Scenes = new Dictionary<int, Action>();
 		public static event Action FrameStarted;
@@ -240,6 +241,13 @@ namespace UnityEngine.Headless
 				DestroyNow(d.Key);
 			}
 			if (pendingScene >= 0) { int s = pendingScene; pendingScene = -1; LoadScene(s); }
+			if (QuitRequested && !quitSent) { quitSent = true; Broadcast(Behaviours(), "OnApplicationQuit"); }
+		}
+
+		/// <summary>The window gains or loses focus: OnApplicationFocus to every behaviour.</summary>
+		public static void Focus(bool focus)
+		{
+			foreach (var go in Behaviours().Select(b => b.gameObject).Distinct().ToList()) if (go) Messages.Send(go, "OnApplicationFocus", focus, true, false);
 		}
 
 		public static void Run(float seconds) { int n = (int)Math.Ceiling(seconds / FrameTime - 1e-4); for (int i = 0; i < n && !QuitRequested; i++) Step(); }
@@ -261,7 +269,7 @@ namespace UnityEngine.Headless
 		{
 			foreach (var go in all.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
 			all.Clear(); toDestroy.Clear(); invokes.Clear(); routines.Clear();
-			fixedAccum = 0; pendingScene = -1; QuitRequested = false;
+			fixedAccum = 0; pendingScene = -1; QuitRequested = false; quitSent = false;
 			Time.ResetClock();
 			Input.Clear();
 			Physics2D.Clear();

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Headless;
+
+/// <summary>
+/// Starts each test as the program starts: a fresh process state (engine, the game's static
+/// singletons), an empty data folder, the host's scene, and the server stand-in when asked.
+/// </summary>
+public abstract class Harness : IDisposable
+{
+    static Backend.Server server;
+    readonly StringWriter output = new StringWriter();
+    readonly TextWriter console = Console.Out;
+    protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "shooter-tests", Guid.NewGuid().ToString("N"));
+
+    protected Harness()
+    {
+        Console.SetOut(output);
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        Online(false);
+        Engine.Reset();
+        try { Directory.Delete(DataDir, true); } catch (IOException) { }
+    }
+
+    /// <summary>Starts or stops the server stand-in.</summary>
+    protected static void Online(bool up)
+    {
+        if (up && server == null) { server = new Backend.Server(); server.Start(); }
+        if (!up && server != null) { server.Dispose(); server = null; }
+    }
+
+    protected void Start(string scene = "0", bool online = false, Action beforeStart = null, bool steam = false)
+    {
+        Engine.Reset();
+        ResetStatics(typeof(GameController).Assembly);
+        ResetStatics(typeof(ObjectPoolExtensions).Assembly);
+        Directory.CreateDirectory(DataDir);
+        Application.persistentDataPath = DataDir;
+        Online(online);
+        if (beforeStart != null) beforeStart();
+        Host.Runner.Start(scene, DataDir, true, steam);
+    }
+
+    /// <summary>Every static field of the assembly back to its start value: default, then the type's
+    /// own initializers run again.</summary>
+    static void ResetStatics(Assembly assembly)
+    {
+        foreach (var type in assembly.GetTypes())
+        {
+            if (type.IsGenericTypeDefinition) continue;
+            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            if (type.TypeInitializer != null) type.TypeInitializer.Invoke(null, null);
+        }
+    }
+
+    /// <summary>Runs host commands, one a line, and gives what they printed.</summary>
+    protected string Run(params string[] commands)
+    {
+        int from = output.GetStringBuilder().Length;
+        foreach (var c in commands) Host.Runner.Execute(c);
+        return output.ToString().Substring(from);
+    }
+
+    protected string Screen() { return string.Join("\n", Host.Runner.Texts()); }
+
+    protected string Log { get { return output.ToString(); } }
+
+    protected static T Find<T>(string name) where T : Component { return Engine.Find(name).GetComponent<T>(); }
+
+    protected static object Field(object target, string name)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f != null) return f.GetValue(target);
+            var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            if (p != null) return p.GetValue(target);
+        }
+        throw new MissingMemberException(target.GetType().Name, name);
+    }
+}
