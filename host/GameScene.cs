@@ -297,6 +297,18 @@ namespace Host
 					rocket.impactPrefab = impact;
 				});
 				enemy.fireBallPrefab = EnemyBullet();
+				var lazer = enemy.nuckLazerController = Obj("nuckLazer", go.transform).AddComponent<NuckLazerController>();
+				lazer.energyBulletPrefab = Prefab("NuckBullet", b =>
+				{
+					b.tag = "EnemyBullet";
+					Trigger(b.AddComponent<BoxCollider2D>(), 0.1f, 0.1f);
+					b.AddComponent<Rigidbody2D>().isKinematic = true;
+					b.AddComponent<NuckBulletController>();
+					b.AddComponent<SpriteRenderer>();
+				});
+				Fill(lazer, 0);
+				lazer.energyBall.AddComponent<SpriteRenderer>();
+				lazer.gameObject.SetActive(false);
 				Fill(enemy, 0);
 			});
 		}

@@ -49,16 +49,21 @@ public abstract class Harness : IDisposable
         Host.Runner.Start(scene, DataDir, true, steam);
     }
 
-    /// <summary>Every static field of the assembly back to its start value: default, then the type's
-    /// own initializers run again.</summary>
+    static readonly Dictionary<FieldInfo, object> startValues = new Dictionary<FieldInfo, object>();
+
+    /// <summary>Every static field of the game and the plugins back to the value it had when the
+    /// process started (the runtime runs a type's initializer only once).</summary>
     static void ResetStatics(Assembly assembly)
     {
         foreach (var type in assembly.GetTypes())
         {
             if (type.IsGenericTypeDefinition) continue;
             foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            if (type.TypeInitializer != null) type.TypeInitializer.Invoke(null, null);
+            {
+                if (f.IsLiteral || f.IsInitOnly) continue;
+                if (!startValues.ContainsKey(f)) startValues[f] = f.GetValue(null);
+                f.SetValue(null, startValues[f]);
+            }
         }
     }
 

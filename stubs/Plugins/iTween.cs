@@ -1,6 +1,7 @@
 // Stand-in for the iTween plugin. A tween is a component on its target, as in iTween, so it advances
 // each frame (scaled time, or unscaled with ignoretimescale), pauses while the object is inactive and
-// ends with it. onupdate and oncomplete are sent by name; a missing receiver is ignored.
+// ends with it; a new tween of a kind replaces the running one unless it repeats it. onupdate and
+// oncomplete are sent by name; a missing receiver is ignored.
 using System;
 using System.Collections;
 using System.Linq;
@@ -58,7 +59,12 @@ public class iTween : MonoBehaviour
 		var args = new Hashtable();
 		foreach (DictionaryEntry e in raw) args[e.Key.ToString().ToLowerInvariant()] = e.Value;
 		if (kind != "value")
-			foreach (var old in target.GetComponents<iTween>().Where(t => t.kind == kind)) DestroyImmediate(old);
+			foreach (var old in target.GetComponents<iTween>().Where(t => t.kind == kind))
+			{
+				// The same call again while it runs is dropped, so a caller may repeat it each frame.
+				if (old.args.Count == args.Count && args.Keys.Cast<object>().All(k => Equals(old.args[k], args[k]))) return;
+				DestroyImmediate(old);
+			}
 		var tw = target.AddComponent<iTween>();
 		tw.kind = kind;
 		tw.args = args;
