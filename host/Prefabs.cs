@@ -69,14 +69,15 @@ namespace Host
 			});
 		}
 
-		/// <summary>A dropped pickup: a trigger collider, a falling body, an Animator and a sprite child.</summary>
+		/// <summary>A dropped pickup: a trigger collider, a body at rest (an enemy's drop tosses it), an
+		/// Animator and a sprite child.</summary>
 		static GameObject Pickup(string tag, Action<GameObject> build)
 		{
 			return Prefab(tag, go =>
 			{
 				go.tag = tag;
 				Trigger(go.AddComponent<BoxCollider2D>(), 0.4f, 0.4f);
-				go.AddComponent<Rigidbody2D>();
+				go.AddComponent<Rigidbody2D>().isKinematic = true;
 				go.AddComponent<Animator>();
 				Obj("sprite", go.transform).AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1) { name = tag }, new Rect(0, 0, 1, 1), Vector2.zero);
 				build(go);
