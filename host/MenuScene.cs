@@ -130,6 +130,7 @@ namespace Host
 				row.aliasTxt = Add<Text>("alias", go.transform);
 				row.pointsTxt = Add<Text>("points", go.transform);
 				row.highlight = Obj("highlight", go.transform, true);
+				row.highlight.SetActive(false);
 			});
 
 			// Cards
