@@ -100,6 +100,8 @@ namespace Host
 			death.scoreStatus = Obj("scoreStatus", go.transform, true);
 			death.scoreError = Obj("scoreError", go.transform, true);
 			Add<Text>("scoreErrorTxt", death.scoreError.transform).text = "!";
+			death.scoreStatus.SetActive(false);
+			death.scoreError.SetActive(false);
 			Fill(death, 0);
 			go.SetActive(false);
 			return go;

@@ -278,4 +278,19 @@ public class HeroTests : Harness
         Assert.Single(scores);
         Assert.Contains((3 * GameController.pointsPerMinion).ToString(), scores[0]);
     }
+
+    [Fact]
+    public void LeavingADailyRunFromThePauseSubmitsTheScoreToTheServer()
+    {
+        Start("1", online: true, beforeStart: () => { ApplicationModel.CurrentGameMode = GameMode.DailyRun; ApplicationModel.Seed = "5eed"; });
+        Game.spawnEnemies = false;
+        Run("wait 1");
+        Game.MinionsKilled = 4;
+        Run("click pauseBtn", "wait 0.5", "click exitBtn", "wait 2");
+        Assert.Equal(0, Application.loadedLevel);
+        System.Collections.Generic.List<ScoreData> daily = null;
+        HighScoreService.Instance.GetHighScore("daily", 1, (ok, page, scores) => daily = scores);
+        Run("wait 1");
+        Assert.Equal(4 * GameController.pointsPerMinion, daily.Single().Points);
+    }
 }
