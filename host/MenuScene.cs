@@ -142,7 +142,7 @@ namespace Host
 			var details = Button("cardDetailsPanel", cards.transform, menu.HideCardDetails);
 			menu.cardDetailsPanel = details.transform;
 			menu.cardDetailsPanelImage = details.gameObject.AddComponent<Image>();
-			details.gameObject.SetActive(false);
+			menu.cardDetailsPanelImage.enabled = details.enabled = false;
 			Button("cardsBackBtn", cards.transform, menu.HideCards);
 			var cardDetailsPrefab = Prefab("CardDetails", go =>
 			{

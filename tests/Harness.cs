@@ -1,3 +1,4 @@
+extern alias server;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +13,7 @@ using UnityEngine.Headless;
 /// </summary>
 public abstract class Harness : IDisposable
 {
-    static Backend.Server server;
+    static server::Backend.Server backend;
     readonly StringWriter output = new StringWriter();
     readonly TextWriter console = Console.Out;
     protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "shooter-tests", Guid.NewGuid().ToString("N"));
@@ -33,9 +34,12 @@ public abstract class Harness : IDisposable
     /// <summary>Starts or stops the server stand-in.</summary>
     protected static void Online(bool up)
     {
-        if (up && server == null) { server = new Backend.Server(); server.Start(); }
-        if (!up && server != null) { server.Dispose(); server = null; }
+        if (up && backend == null) { backend = new server::Backend.Server(); backend.Start(); }
+        if (!up && backend != null) { backend.Dispose(); backend = null; }
     }
+
+    /// <summary>The day's seed as the server stand-in gives it.</summary>
+    protected static string TodaysSeed() { return server::Backend.Server.SeedOf(DateTime.UtcNow.Date); }
 
     protected void Start(string scene = "0", bool online = false, Action beforeStart = null, bool steam = false)
     {

@@ -63,7 +63,7 @@ public class RunTests : Harness
         Dispose();
         Start(online: true, beforeStart: user);
         Run("wait 7", "click startGameButton", "wait 1", "click startDailyGameBtn", "wait 1");
-        Assert.Equal(Backend.Server.SeedOf(System.DateTime.UtcNow.Date), ApplicationModel.Seed);
+        Assert.Equal(TodaysSeed(), ApplicationModel.Seed);
         Assert.Equal(GameMode.DailyRun, ApplicationModel.CurrentGameMode);
         Assert.Equal(int.Parse(ApplicationModel.Seed, System.Globalization.NumberStyles.HexNumber), (int)Field(Game, "seed"));
     }
