@@ -271,6 +271,7 @@ namespace UnityEngine.Headless
 			all.Clear(); toDestroy.Clear(); invokes.Clear(); routines.Clear();
 			fixedAccum = 0; pendingScene = -1; QuitRequested = false; quitSent = false;
 			Time.ResetClock();
+			Screen.Reset();
 			Input.Clear();
 			Physics2D.Clear();
 			EventSystems.EventSystem.current = null;

@@ -75,6 +75,7 @@ namespace UnityEngine
 			get { return new[] { new Resolution { width = 800, height = 600 }, new Resolution { width = 1280, height = 720 }, new Resolution { width = 1600, height = 900 }, new Resolution { width = 1920, height = 1080 } }; }
 		}
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; Debug.Log("Screen.SetResolution " + w + "x" + h + (full ? " fullscreen" : " windowed")); }
+		internal static void Reset() { width = 1920; height = 1080; fullScreen = true; Cursor.visible = true; }
 	}
 
 	public static class Cursor { public static bool visible { get; set; } = true; }
