@@ -209,15 +209,14 @@ public class HeroTests : Harness
     [Fact]
     public void ChainLightningStrikesOnEnemyHitsAndShrapnelBurstsOnKills()
     {
-        Start("1");
-        Run("wait 5");
-        while (Game.CurrentGamePhase == GamePhase.TauntScene) Run("click continueBtn");
-        Run("wait 3");
+        StartEmptyRoom();
         Spawn("p1");
         WalkToTheMiddle();
         Spawn("p2");
         WalkToTheMiddle();
-        var enemy = Game.AliveEnemies.First(e => !e.IsDead && !e.bossIntroduction);
+        var enemy = Game.enemyPrefabs[0].Spawn(new Vector3(0, 3), Quaternion.identity).GetComponent<EnemyController>();
+        enemy.enemyConfig = new EnemyConfig(1) { name = "Biker", displayName = "Biker", movementDestinations = new System.Collections.Generic.List<MovementDestination>() };
+        enemy.initialize(1000f, "Biker", false, false);
         for (int i = 0; i < 60; i++) enemy.Hit(0.001f);
         Assert.NotEmpty(Object.FindObjectsOfType<ChainSeekingProjectile>());
         enemy.Hit(10000f);
