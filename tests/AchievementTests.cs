@@ -19,8 +19,7 @@ public class AchievementTests : Harness
 
     void PickUp(string id)
     {
-        Run("type itemIdInput " + id, "click spawnItemBtn");
-        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null);
+        Spawn(id);
         Run("mouse 960 560 0 2", "mouse 960 900 0 1");
     }
 

@@ -8,15 +8,6 @@ public class CardTests : Harness
 {
     static GameController Game { get { return GameController.Instance; } }
 
-    static void ManualUser(int id, string name)
-    {
-        PlayerPrefs.SetInt("PlayedGames", 9);
-        PlayerPrefs.SetInt("UserID", id);
-        PlayerPrefs.SetString("UserName", name);
-        PlayerPrefs.SetString("LoginMode", "Manual");
-        PlayerPrefs.SetString("Alias", name);
-    }
-
     static string Decrypted(string file) { return EncryptionUtil.Decrypt(FileAccessUtil.ReadAllText(file)); }
 
     static string ServerCards(int userId)
@@ -25,16 +16,10 @@ public class CardTests : Harness
             return http.GetStringAsync(BackendService.GetBaseDomain() + "/cards/" + userId).Result.Replace(" ", "");
     }
 
-    void Spawn(string id)
-    {
-        Run("type itemIdInput " + id, "click spawnItemBtn");
-        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null);
-    }
-
     [Fact]
     public void APickedUpCardIsCountedWrittenEncryptedAndPostedToTheServer()
     {
-        Start(online: true, beforeStart: () => ManualUser(7, "Anna"));
+        Start(online: true, beforeStart: () => { PlayerPrefs.SetInt("PlayedGames", 9); ManualUser(7, "Anna"); });
         Run("wait 7", "click startGameButton", "wait 1", "click startNormalGameBtn", "wait 5");
         while (Game.CurrentGamePhase == GamePhase.TauntScene) Run("click continueBtn");
         Run("wait 3");

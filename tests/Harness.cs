@@ -71,6 +71,23 @@ public abstract class Harness : IDisposable
         }
     }
 
+    /// <summary>A player who signed in with a name before (PlayerPrefs as the menu keeps them).</summary>
+    protected static void ManualUser(int id, string name)
+    {
+        PlayerPrefs.SetInt("UserID", id);
+        PlayerPrefs.SetString("UserName", name);
+        PlayerPrefs.SetString("LoginMode", "Manual");
+        PlayerPrefs.SetString("Alias", name);
+    }
+
+    /// <summary>The developer spawn (J30): the id typed into itemIdInput, then the spawn button,
+    /// which is deselected again so Return does not press it; the item lies in the middle of the room.</summary>
+    protected void Spawn(string id)
+    {
+        Run("type itemIdInput " + id, "click spawnItemBtn");
+        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null);
+    }
+
     /// <summary>Runs host commands, one a line, and gives what they printed.</summary>
     protected string Run(params string[] commands)
     {

@@ -17,14 +17,6 @@ public class HeroTests : Harness
         Run("wait 1");
     }
 
-    /// <summary>The developer spawn (J30): the id typed into itemIdInput, then the spawn button;
-    /// the item appears in the middle of the room.</summary>
-    void Spawn(string id)
-    {
-        Run("type itemIdInput " + id, "click spawnItemBtn");
-        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null);
-    }
-
     /// <summary>Holds the left mouse on the middle of the room, where spawned items lie.</summary>
     void WalkToTheMiddle(string seconds = "2") { Run("mouse 960 560 0 " + seconds); }
 

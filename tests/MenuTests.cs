@@ -8,14 +8,6 @@ public class MenuTests : Harness
 {
     MenuScreenController Menu { get { return Find<MenuScreenController>("MenuScreenController"); } }
 
-    static void ManualUser(int id, string name)
-    {
-        PlayerPrefs.SetInt("UserID", id);
-        PlayerPrefs.SetString("UserName", name);
-        PlayerPrefs.SetString("LoginMode", "Manual");
-        PlayerPrefs.SetString("Alias", name);
-    }
-
     [Fact]
     public void NewUserSignsInOnlineAsPlaceholderAndDailyAsksForAName()
     {

@@ -8,14 +8,6 @@ public class ScoreTests : Harness
 {
     static GameController Game { get { return GameController.Instance; } }
 
-    static void ManualUser(int id, string name)
-    {
-        PlayerPrefs.SetInt("UserID", id);
-        PlayerPrefs.SetString("UserName", name);
-        PlayerPrefs.SetString("LoginMode", "Manual");
-        PlayerPrefs.SetString("Alias", name);
-    }
-
     /// <summary>The game scene in the given mode, the room left empty, then the hero killed.</summary>
     void DieInARun(GameMode mode, int minions)
     {
