@@ -62,6 +62,11 @@ public class CardTests : Harness
         Run("click cardDetailsPanel", "wait 1");
         Assert.False(details);
         Assert.False((bool)Field(menu, "Busy"));
+
+        using (var http = new System.Net.Http.HttpClient())
+            http.PostAsync(BackendService.GetBaseDomain() + "/cards/7", new System.Net.Http.StringContent(EncryptionUtil.Encrypt("{\"cards\":[{\"cardId\":\"card04\",\"foundCount\":\"1\"}]}"))).Wait();
+        Run("click cardsBackBtn", "wait 2", "click cardsButton", "wait 2");
+        Assert.DoesNotContain("card04", Decrypted("playerCards_7.txt"));
     }
 
     [Fact]

@@ -65,6 +65,15 @@ public class ScoreTests : Harness
     }
 
     [Fact]
+    public void TryAgainAfterADailyRunPlaysTheSameSeedAgain()
+    {
+        DieInARun(GameMode.DailyRun, 0);
+        Run("click restartBtn", "wait 1");
+        Assert.Equal(GameMode.DailyRun, ApplicationModel.CurrentGameMode);
+        Assert.Equal(0x5eed, (int)Field(Game, "seed"));
+    }
+
+    [Fact]
     public void HighScoresShowTheLocalListBestFirstAndPageTheGlobalOneFromTheServer()
     {
         Start(online: true, beforeStart: () => ManualUser(7, "Anna"));
