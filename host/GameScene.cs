@@ -56,6 +56,7 @@ namespace Host
 			var canvas = Obj("Canvas", null, true);
 			gc.rampageContainer = Obj("rampageContainer", canvas.transform, true);
 			Add<Text>("rampageTxt", gc.rampageContainer.transform);
+			AnimationEvents.AddAction(gc.rampageContainer.AddComponent<Animator>(), "enter", 2f, go => go.SetActive(false));
 			gc.itemIdInput = Add<InputField>("itemIdInput", canvas.transform);
 			Button("spawnItemBtn", canvas.transform, gc.SpawnItem);
 			gc.highScoreTxt = Add<Text>("highScoreTxt", canvas.transform);
@@ -141,7 +142,7 @@ namespace Host
 			{
 				go.AddComponent<RectTransform>();
 				go.AddComponent<ContentSizeFitter>();
-				go.AddComponent<Animator>();
+				AnimationEvents.Add(go.AddComponent<Animator>(), "hide", 0.3f, "DisableMe");
 				go.AddComponent<HeroSpeechBubbleController>();
 				Add<Text>("text", go.transform);
 			});

@@ -131,6 +131,17 @@ public class RunTests : Harness
     }
 
     [Fact]
+    public void EveryHundredthKillShowsTheRampageTextForAWhile()
+    {
+        StartRun();
+        Game.TotalEnemiesKilled = 99;
+        Game.AliveEnemies.First(e => !e.IsDead && !e.bossIntroduction).Hit(10000f);
+        Assert.Contains("rampageTxt: RAMPAGE |  100 KILLS", Screen());
+        Run("wait 3");
+        Assert.DoesNotContain("RAMPAGE", Screen());
+    }
+
+    [Fact]
     public void ClearingARoomOpensTheExitWhichScrollsToTheNextRoom()
     {
         StartRun(() => WaveGenerator.minRoomRange = 2);
