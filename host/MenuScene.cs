@@ -66,7 +66,7 @@ namespace Host
 			Button("pridaLixLogo", home.transform, menu.OnPridaLixLogoClicked);
 			menu.unicornSpeechBubble = (RectTransform)Obj("unicornSpeechBubble", home.transform, true).transform;
 			menu.unicornSpeechBubble.gameObject.AddComponent<ContentSizeFitter>();
-			menu.unicornSpeechBubble.gameObject.AddComponent<Animator>();
+			AnimationEvents.AddAction(menu.unicornSpeechBubble.gameObject.AddComponent<Animator>(), "hide", 0.3f, go => go.SetActive(false));
 			menu.unicornSpeechBubbleTxt = Add<Text>("unicornSpeechBubbleTxt", menu.unicornSpeechBubble);
 
 			// Start game
