@@ -207,6 +207,7 @@ namespace Host
 			});
 			loot.itemPickupTimerAnim = Obj("itemPickupTimer", hud.transform, true).AddComponent<Animator>();
 			loot.itemPickupProgress = Add<Image>("itemPickupProgress", loot.itemPickupTimerAnim.transform);
+			AnimationEvents.AddAction(loot.itemPickupTimerAnim, "Hide", 0.2f, go => go.SetActive(false));
 			loot.itemPickupTimerAnim.gameObject.SetActive(false);
 
 			Fill(ctrl, 0);

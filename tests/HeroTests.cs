@@ -98,6 +98,8 @@ public class HeroTests : Harness
         Assert.Equal("a4", Hero.LootedActiveItem.ItemConfig.ID);
         Assert.Equal(triggered, Hero.LootedActiveItem.LastTrigger);
         Assert.False(first);
+        Run("wait 0.5");
+        Assert.False(Hero.HeroLoot.itemPickupTimerAnim.gameObject.activeSelf);
     }
 
     [Fact]
