@@ -131,6 +131,22 @@ public class RunTests : Harness
     }
 
     [Fact]
+    public void TheSecondSubwaveSpawnsOnceTheFirstIsKilledAndEnemiesWalkTheirRoute()
+    {
+        Start("1", beforeStart: () => ApplicationModel.DevInput.Room = "3");
+        Run("wait 0.1");
+        var first = Game.AliveEnemies.Where(e => !e.IsDead).ToList();
+        Assert.Equal(new[] { "Girl", "Horsehead" }, first.Select(e => e.enemyConfig.name));
+        Assert.True(first[0].transform.position.y > 5f);
+        Run("wait 3");
+        Assert.Equal(new Vector3(-1.5f, 2f), first[0].transform.position);
+        KillAll();
+        Run("wait 1.5");
+        Assert.Equal("RoboCube", Game.AliveEnemies.Single(e => !e.IsDead).enemyConfig.name);
+        Assert.False(Game.nextLevelOverlay.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void EveryHundredthKillShowsTheRampageTextForAWhile()
     {
         StartRun();
