@@ -314,6 +314,9 @@ namespace Host
 				lazer.energyBall.AddComponent<SpriteRenderer>();
 				lazer.gameObject.SetActive(false);
 				Fill(enemy, 0);
+				// The laser's charge-up clip ends in its "shoot" state.
+				enemy.lazerStartAnimator.gameObject.SetActive(false);
+				AnimationEvents.AddAction(enemy.lazerStartAnimator, "enter", 0.5f, g => g.GetComponent<Animator>().Play("shoot"));
 			});
 		}
 

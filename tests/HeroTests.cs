@@ -218,6 +218,20 @@ public class HeroTests : Harness
     }
 
     [Fact]
+    public void EnemyMissilesAndLasersHitTheHero()
+    {
+        Start("1", beforeStart: () => ApplicationModel.DevInput.Room = "4");
+        Run("wait 12");
+        Assert.True(Hero.HeroHealth.CurrentHealth < 3f);
+
+        Dispose();
+        Start("1", beforeStart: () => ApplicationModel.DevInput.Room = "5");
+        Hero.transform.position = new Vector3(0, -3);
+        Run("wait 5");
+        Assert.True(Hero.HeroHealth.CurrentHealth < 3f);
+    }
+
+    [Fact]
     public void AnExtraLifeRevivesOnceThenZeroHeartsOpenTheDeathScreen()
     {
         StartEmptyRoom();
