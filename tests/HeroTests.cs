@@ -218,11 +218,16 @@ public class HeroTests : Harness
     }
 
     [Fact]
-    public void EnemyMissilesAndLasersHitTheHero()
+    public void EnemyContactMissilesAndLasersHitTheHero()
     {
         Start("1", beforeStart: () => ApplicationModel.DevInput.Room = "4");
+        Run("wait 1");
+        Hero.transform.position = Game.AliveEnemies[0].transform.position;
+        Run("wait 0.1");
+        Assert.Equal(2.5f, Hero.HeroHealth.CurrentHealth);
+        Hero.transform.position = new Vector3(0, -3);
         Run("wait 12");
-        Assert.True(Hero.HeroHealth.CurrentHealth < 3f);
+        Assert.True(Hero.HeroHealth.CurrentHealth < 2.5f);
 
         Dispose();
         Start("1", beforeStart: () => ApplicationModel.DevInput.Room = "5");
