@@ -18,7 +18,7 @@ public class TauntSceneTest : MonoBehaviour
 
     private Sprite InactiveProgressImage { get; set; }
 
-    public void StartLevelPlaying()
+    public virtual void StartLevelPlaying()
     {
         TauntSceneTestController.Instance.HandleNextTauntSceneText();
     }
