@@ -49,6 +49,21 @@ namespace Host
 			return b;
 		}
 
+		/// <summary>A shot: a tagged trigger box 0.1 wide with a kinematic body, a sprite and its
+		/// behaviour T (and whatever else it needs).</summary>
+		public static GameObject Shot<T>(string name, string tag, float height, Action<GameObject> more = null) where T : Component
+		{
+			return Prefab(name, go =>
+			{
+				go.tag = tag;
+				Trigger(go.AddComponent<BoxCollider2D>(), 0.1f, height);
+				go.AddComponent<Rigidbody2D>().isKinematic = true;
+				go.AddComponent<SpriteRenderer>();
+				go.AddComponent<T>();
+				if (more != null) more(go);
+			});
+		}
+
 		public static void Trigger(Collider2D c, float w, float h)
 		{
 			c.isTrigger = true;

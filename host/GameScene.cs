@@ -162,14 +162,7 @@ namespace Host
 			shoot.defaultBulletLevel5 = Bullet("BulletLevel5", false);
 			shoot.defaultBulletLevel6 = Bullet("BulletLevel6", false);
 			shoot.lazerPrefab = shoot.defaultBulletLevel0;
-			shoot.rocketPrefab = Prefab("Rocket", go =>
-			{
-				go.tag = "HeroBullet";
-				Trigger(go.AddComponent<BoxCollider2D>(), 0.1f, 0.2f);
-				go.AddComponent<Rigidbody2D>().isKinematic = true;
-				go.AddComponent<Rocket>();
-				go.AddComponent<SpriteRenderer>();
-			});
+			shoot.rocketPrefab = Shot<Rocket>("Rocket", "HeroBullet", 0.2f);
 			shoot.shellPrefab = Prefab("Shell", go =>
 			{
 				go.AddComponent<SpriteRenderer>();
@@ -217,27 +210,12 @@ namespace Host
 
 		static GameObject Bullet(string name, bool rocket)
 		{
-			return Prefab(name, go =>
-			{
-				go.tag = "HeroBullet";
-				Trigger(go.AddComponent<BoxCollider2D>(), 0.1f, 0.2f);
-				go.AddComponent<Rigidbody2D>().isKinematic = true;
-				go.AddComponent<Projectile>();
-				if (rocket) go.AddComponent<Rocket>();
-				go.AddComponent<SpriteRenderer>();
-			});
+			return Shot<Projectile>(name, "HeroBullet", 0.2f, go => { if (rocket) go.AddComponent<Rocket>(); });
 		}
 
 		static GameObject EnemyBullet()
 		{
-			return Prefab("EnemyBullet", go =>
-			{
-				go.tag = "EnemyBullet";
-				Trigger(go.AddComponent<BoxCollider2D>(), 0.1f, 0.1f);
-				go.AddComponent<Rigidbody2D>().isKinematic = true;
-				go.AddComponent<Projectile>();
-				go.AddComponent<SpriteRenderer>();
-			});
+			return Shot<Projectile>("EnemyBullet", "EnemyBullet", 0.1f);
 		}
 
 		static GameObject explosion, lightning, impact, critical;
@@ -302,14 +280,7 @@ namespace Host
 				});
 				enemy.fireBallPrefab = EnemyBullet();
 				var lazer = enemy.nuckLazerController = Obj("nuckLazer", go.transform).AddComponent<NuckLazerController>();
-				lazer.energyBulletPrefab = Prefab("NuckBullet", b =>
-				{
-					b.tag = "EnemyBullet";
-					Trigger(b.AddComponent<BoxCollider2D>(), 0.1f, 0.1f);
-					b.AddComponent<Rigidbody2D>().isKinematic = true;
-					b.AddComponent<NuckBulletController>();
-					b.AddComponent<SpriteRenderer>();
-				});
+				lazer.energyBulletPrefab = Shot<NuckBulletController>("NuckBullet", "EnemyBullet", 0.1f);
 				Fill(lazer, 0);
 				lazer.energyBall.AddComponent<SpriteRenderer>();
 				lazer.gameObject.SetActive(false);

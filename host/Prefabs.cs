@@ -20,7 +20,7 @@ namespace Host
 			r["Items/Active/Bouncing"] = () => Item("Bouncing", go =>
 			{
 				var item = go.AddComponent<BouncingProjectiles>();
-				item.bullet1Prefab = item.bullet2Prefab = item.bullet3Prefab = item.bullet4Prefab = Bullet<Projectile>("BouncingBullet");
+				item.bullet1Prefab = item.bullet2Prefab = item.bullet3Prefab = item.bullet4Prefab = Shot<Projectile>("BouncingBullet", "HeroBullet", 0.2f);
 			});
 			r["Items/Active/Clone"] = () => Item("Clone", go => go.AddComponent<CloneItem>().clonePrefab = Prefab("HeroClone", c =>
 			{
@@ -28,11 +28,11 @@ namespace Host
 				clone.spriteRenderer = Obj("sprite", c.transform).AddComponent<SpriteRenderer>();
 				clone.lazerSpawn = Obj("lazerSpawn", c.transform).transform;
 			}));
-			r["Items/Passive/Revenge"] = () => Passive("Revenge", go => go.AddComponent<RevengeItem>().seekingBulletPrefab = Bullet<SeekingProjectile>("SeekingBullet"));
-			r["Items/Passive/ChainLightning"] = () => Passive("ChainLightning", go => go.AddComponent<ChainLightningItem>().chainBulletPrefab = Bullet<ChainSeekingProjectile>("ChainBullet"));
+			r["Items/Passive/Revenge"] = () => Passive("Revenge", go => go.AddComponent<RevengeItem>().seekingBulletPrefab = Shot<SeekingProjectile>("SeekingBullet", "HeroBullet", 0.2f));
+			r["Items/Passive/ChainLightning"] = () => Passive("ChainLightning", go => go.AddComponent<ChainLightningItem>().chainBulletPrefab = Shot<ChainSeekingProjectile>("ChainBullet", "HeroBullet", 0.2f));
 			r["Items/Passive/Shrapnel"] = () => Passive("Shrapnel", go => go.AddComponent<ShrapnelItem>().shooterPrefab = Prefab("Shooter", s =>
 			{
-				s.AddComponent<ShootingProjectile>().bulletPrefab = Bullet<Projectile>("ShrapnelBullet");
+				s.AddComponent<ShootingProjectile>().bulletPrefab = Shot<Projectile>("ShrapnelBullet", "HeroBullet", 0.2f);
 			}));
 			r["Items/Passive/ExtraLife"] = () => Passive("ExtraLife", go => go.AddComponent<ExtraLifeItem>());
 			for (int i = 1; i <= 7; i++) r["Items/ShotModifier/ShotModifier" + i] = () => Passive("ShotModifier", go => go.AddComponent<ShotModifier>());
@@ -55,18 +55,6 @@ namespace Host
 			});
 			r["LevelEditor/Enemy"] = () => Prefab("Enemy", go => { go.AddComponent<SpriteRenderer>(); go.AddComponent<EnemyEditorObject>(); });
 			r["LevelEditor/WayPoint"] = () => Prefab("WayPoint", go => { go.AddComponent<SpriteRenderer>(); go.AddComponent<RouteEntry>(); });
-		}
-
-		static GameObject Bullet<T>(string name) where T : Projectile
-		{
-			return Prefab(name, go =>
-			{
-				go.tag = "HeroBullet";
-				Trigger(go.AddComponent<BoxCollider2D>(), 0.1f, 0.2f);
-				go.AddComponent<Rigidbody2D>().isKinematic = true;
-				go.AddComponent<SpriteRenderer>();
-				go.AddComponent<T>();
-			});
 		}
 
 		/// <summary>A dropped pickup: a trigger collider, a body at rest (an enemy's drop tosses it), an
