@@ -97,10 +97,10 @@ namespace Host
 			var death = go.AddComponent<DeathScene>();
 			death.restartBtn = Button("restartBtn", go.transform, death.TryAgain);
 			death.quitBtn = Button("quitBtn", go.transform, death.GoHome);
-			Button("retryBtn", go.transform, death.ScoreRetrySend);
 			death.scoreStatus = Obj("scoreStatus", go.transform, true);
 			death.scoreError = Obj("scoreError", go.transform, true);
 			Add<Text>("scoreErrorTxt", death.scoreError.transform).text = "!";
+			Button("retryBtn", death.scoreError.transform, death.ScoreRetrySend);
 			death.scoreStatus.SetActive(false);
 			death.scoreError.SetActive(false);
 			Fill(death, 0);
@@ -264,6 +264,11 @@ namespace Host
 				changer.enemyController = enemy;
 				changer.spriteRenderer = enemy.spriteRenderer;
 				enemy.minionSpriteChanger = changer;
+				enemy.healthBar = Add<Image>("healthBar", Obj("healthBarContainer", go.transform, true).transform);
+				enemy.speechBubbleContainer = Obj("speechBubbleContainer", go.transform, true);
+				enemy.speechBubbleContainer.AddComponent<ContentSizeFitter>();
+				enemy.speechBubbleTxt = Add<Text>("speechBubbleTxt", enemy.speechBubbleContainer.transform);
+				enemy.speechBubbleContainer.SetActive(false);
 				enemy.defaultExplosionEffect = explosion;
 				enemy.lightningExplosion = lightning;
 				enemy.impactEffect = impact;

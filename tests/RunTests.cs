@@ -22,11 +22,21 @@ public class RunTests : Harness
         foreach (var e in Game.AliveEnemies.ToList()) if (e && !e.IsDead) e.Hit(10000f);
     }
 
+    /// <summary>Kills every enemy of the room, later subwaves too, until its exit opens or the boss
+    /// fight begins.</summary>
+    void ClearRoom()
+    {
+        for (int i = 0; i < 5 && !Game.nextLevelOverlay.gameObject.activeSelf && !Game.isBossFight; i++)
+        {
+            KillAll();
+            Run("wait 2");
+        }
+    }
+
     /// <summary>Clears the room, stands in the exit and waits for the rooms to scroll.</summary>
     void NextRoom()
     {
-        KillAll();
-        Run("wait 2");
+        ClearRoom();
         HeroController.Instance.transform.position = Game.nextLevelOverlay.transform.position;
         Run("wait 5");
     }
@@ -147,6 +157,27 @@ public class RunTests : Harness
     }
 
     [Fact]
+    public void AKilledEnemysDropComesToRestInTheRoomAndIsPickedUp()
+    {
+        StartRun();
+        var enemy = Game.AliveEnemies.First(e => !e.IsDead && !e.bossIntroduction);
+        var drop = ItemFactory.Instance.GetPassiveItem("p4");
+        enemy.enemyConfig.ItemsToDrop.Add(drop);
+        enemy.Hit(10000f);
+        Run("wait 1");
+        Assert.True(enemy.gameObject.activeSelf);
+        Assert.True(drop.GetComponent<Rigidbody2D>().isKinematic);
+        Assert.Same(TileGenerator.Instance.GetActiveContainer(), drop.transform.parent);
+        Assert.Contains(drop, Game.DroppedItems);
+        var rest = drop.transform.position;
+        Run("wait 0.5");
+        Assert.Equal(rest, drop.transform.position);
+        HeroController.Instance.transform.position = rest;
+        Run("wait 1");
+        Assert.True(drop.GetComponent<Item>().IsLooted);
+    }
+
+    [Fact]
     public void EveryHundredthKillShowsTheRampageTextForAWhile()
     {
         StartRun();
@@ -179,8 +210,8 @@ public class RunTests : Harness
         StartRun();
         int rooms = LevelGenerator.Instance.levels[0].waves.Count;
         for (int i = 1; i < rooms; i++) NextRoom();
-        KillAll();
-        Run("wait 3");
+        ClearRoom();
+        Run("wait 1");
         Assert.True(Game.isBossFight);
         Assert.Contains(Game.AliveEnemies, e => e.IsBoss && !e.IsDead);
         KillAll();
@@ -232,7 +263,10 @@ public class RunTests : Harness
         nuck.Hit(10000f);
         Run("wait 1");
         Assert.Equal(GamePhase.FinalBossOutro, Game.CurrentGamePhase);
-        Run("wait 30");
+        Run("wait 1");
+        Assert.Equal(I18N.Instance.Get("game_finished_alien.1"), nuck.speechBubbleTxt.text);
+        Assert.True(nuck.speechBubbleContainer.activeInHierarchy);
+        Run("wait 29");
         Assert.Equal(I18N.Instance.Get("game_finished_unicorn.6"), Game.unicornBubbleTxt.text);
         Run("wait 5");
         Assert.Equal(GamePhase.Playing, Game.CurrentGamePhase);
