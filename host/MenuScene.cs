@@ -94,7 +94,8 @@ namespace Host
 			menu.nameChangeContainer = names;
 			menu.nameInput = Add<InputField>("nameInput", names.transform);
 			Button("createUserBtn", names.transform, menu.OnCreateManualUserBtnClicked);
-			Button("cancelUserBtn", names.transform, menu.OnCreateManualUserCancelBtnClicked);
+			var cancel = Button("cancelUserBtn", names.transform, menu.OnCreateManualUserCancelBtnClicked);
+			cancel.onClick.AddListener(() => names.SetActive(false));
 			names.SetActive(false);
 
 			// High scores
@@ -158,6 +159,7 @@ namespace Host
 				go.AddComponent<RectTransform>();
 				var ctrl = go.AddComponent<CardUIController>();
 				ctrl.cardDetailsPrefab = cardDetailsPrefab;
+				ctrl.menuController = menu;
 				go.AddComponent<HighlightableCard>().toScale = go.transform;
 				go.AddComponent<Button>().onClick.AddListener(ctrl.ShowCardDetails);
 				ctrl.cardCount = Add<Text>("cardCount", Obj("badge", go.transform, true).transform);

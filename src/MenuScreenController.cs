@@ -1472,7 +1472,7 @@ public class MenuScreenController : SceneController, OverlayObserver
                 row.rankTxt.text = currentScoreRow + "";
                 // Local scores carry no alias of their own, so every row shows the current user's
                 // alias.
-                row.aliasTxt.text = ApplicationModel.UserInfo.Alias.ToUpper();
+                row.aliasTxt.text = (ApplicationModel.UserInfo.Alias ?? string.Empty).ToUpper();
                 row.pointsTxt.text = scoresUnsorted[j] + "";
 
                 highScoreRowObj.transform.SetParent(highScoreTableContainer.transform);
@@ -2142,6 +2142,7 @@ public class MenuScreenController : SceneController, OverlayObserver
         applyBtnTxt.Refresh();
         resetBtnTxt.Refresh();
         ((TextI18N)((IconButton)settingsButton).label).Refresh();
+        ((TextI18N)highScoreBtnTxt).Refresh();
         resolutionHeaderTxt.Refresh();
         fullScreenTxt.Refresh();
         controlsBtnTxt.Refresh();

@@ -47,6 +47,7 @@ public class CardTests : Harness
         Run("wait 7", "click cardsButton", "wait 2");
         var cards = Engine.Find("cardsTable").GetComponentsInChildren<HighlightableCard>();
         Assert.Equal(CardsService.Instance.GetMyCards().Count, cards.Length);
+        Assert.Single(Object.FindObjectsOfType<MenuScreenController>());
         var found = cards.Select(c => c.GetComponent<CardUIController>()).Where(c => c != null).ToList();
         Assert.Equal(new[] { "2", "3" }, found.Select(c => c.cardCount.text));
         Assert.True(found[0].stack2.activeSelf && !found[0].stack3.activeSelf);

@@ -114,9 +114,10 @@ public class MenuTests : Harness
     {
         Start(online: true);
         Run("wait 6", "click startGameButton", "wait 1", "click startDailyGameBtn", "key Space", "wait 1", "click cancelUserBtn");
+        Assert.False(Engine.Find("nameChangeContainer").activeSelf);
         Assert.Equal(-1, ApplicationModel.UserInfo.UserID);
         Assert.False((bool)Field(Menu, "isDailyRunAllowed"));
-        Run("click startDailyGameBtn", "wait 1");
+        Run("click startDailyGameBtn", "key Space", "wait 1");
         Assert.True(Engine.Find("nameChangeContainer").activeSelf);
         Assert.Equal(0, Application.loadedLevel);
     }
@@ -145,10 +146,13 @@ public class MenuTests : Harness
     }
 
     [Fact]
-    public void CarouselMovesWithArrowsAndStopsAtTheEnds()
+    public void CarouselMovesWithArrowsAndTheWheelAndStopsAtTheEnds()
     {
         Start();
-        Run("wait 7");
+        Run("wait 7", "wheel 1", "wait 1");
+        Assert.Equal(Engine.Find("cardsButton"), UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+        Run("wheel -1", "wait 0.1");
+        Assert.Equal(Engine.Find("startGameButton"), UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
         for (int i = 0; i < 4; i++) Run("click rightHomeBtn");
         Assert.Equal(Engine.Find("exitButton"), UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
         Run("click rightHomeBtn");
@@ -173,6 +177,7 @@ public class MenuTests : Harness
 
         Run("click nextLanguageBtn", "wait 0.5");
         Assert.Equal("EINSTELLUNGEN", Menu.settingsHeaderTxt.text);
+        Assert.Equal("BESTENLISTE", Menu.highScoreBtnTxt.text);
         Assert.Equal("PASSIVER GEGENSTAND 1", ItemFactory.Instance.GetPassiveItem("p1").GetComponent<Item>().ItemConfig.Name);
 
         Run("click resetBtn", "wait 1");

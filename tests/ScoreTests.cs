@@ -32,6 +32,7 @@ public class ScoreTests : Harness
         DieInARun(GameMode.Normal, 2);
         var death = Object.FindObjectOfType<DeathScene>();
         Assert.Equal(GamePhase.DeathScene, Game.CurrentGamePhase);
+        Assert.False(Engine.Find("retryBtn").activeInHierarchy);
         Assert.NotNull(death.image.sprite);
         Assert.Contains(death.text.text, new[] { "death.text.1", "death.text.2" }.Select(k => I18N.Instance.Get(k).ToUpper()));
         Assert.Equal("2 x 100", death.minionsScore.text);
@@ -106,13 +107,19 @@ public class ScoreTests : Harness
     }
 
     [Fact]
-    public void WithoutTheServerTheGlobalListShowsNoEntries()
+    public void WithoutTheServerTheGlobalListShowsNoEntriesAndANamelessPlayersLocalListShows()
     {
-        Start(beforeStart: () => ManualUser(7, "Anna"));
+        Start();
         Run("wait 7");
         Find<MenuScreenController>("MenuScreenController").HighScoreBtnClicked();
         Run("wait 5");
         Assert.Equal(new[] { I18N.Instance.Get("no_entries") }, Rows());
+
+        Assert.Null(ApplicationModel.UserInfo.Alias);
+        HighScoreService.Instance.AddLocalScore(300);
+        HighScoreService.Instance.AddLocalScore(900);
+        Run("click LocalHighscoreHeader", "wait 1");
+        Assert.Equal(new[] { "1  900", "2  300" }, Rows());
     }
 
     [Fact]
