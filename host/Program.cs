@@ -43,6 +43,7 @@ namespace Host
 			var parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 			if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
 			Console.WriteLine("> " + line.Trim());
+			var words = line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
 			GameObject go;
 			switch (parts[0])
 			{
@@ -81,10 +82,22 @@ namespace Host
 					}
 					Engine.Step();
 					break;
+				case "wheel":
+					InputFeed.Wheel(float.Parse(parts[1], CultureInfo.InvariantCulture));
+					Engine.Step();
+					break;
 				case "send":
-					var sendArgs = line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
-					go = Find(sendArgs[1]);
-					if (go != null) Messages.Send(go, sendArgs[2], sendArgs.Length > 3 ? sendArgs[3] : null, sendArgs.Length > 3, true);
+				case "set":
+					go = Find(words[1]);
+					try
+					{
+						if (go != null && parts[0] == "send") Messages.Send(go, words[2], words.Length > 3 ? words[3] : null, words.Length > 3, true);
+						else if (go != null) Set(go, words[2], words.Length > 3 ? words[3] : "");
+					}
+					catch (Exception e) when (e is ArgumentException || e is FormatException || e is InvalidCastException || e is OverflowException || e is IndexOutOfRangeException)
+					{
+						Console.WriteLine("cannot use " + words.Last() + ": " + e.Message);
+					}
 					Engine.Step();
 					break;
 				case "answer":
@@ -101,6 +114,30 @@ namespace Host
 					break;
 			}
 			return !Engine.QuitRequested;
+		}
+
+		/// <summary>Sets a public field or property on the first component of go that has one, as the
+		/// Inspector does: a TextAsset by its path under Assets/Resources, a vector from "X Y".</summary>
+		static void Set(GameObject go, string member, string value)
+		{
+			foreach (var c in go.GetComponents<Component>())
+			{
+				var field = c.GetType().GetField(member);
+				var property = c.GetType().GetProperty(member);
+				if (field == null && (property == null || !property.CanWrite)) continue;
+				var type = field != null ? field.FieldType : property.PropertyType;
+				object v = value;
+				if (type == typeof(TextAsset)) v = Resources.Load<TextAsset>(value) ?? throw new ArgumentException("no file " + value);
+				else if (type == typeof(Vector3) || type == typeof(Vector2))
+				{
+					var xy = value.Split(' ');
+					v = new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0);
+				}
+				v = Messages.Convert(v, type);
+				if (field != null) field.SetValue(c, v); else property.SetValue(c, v);
+				return;
+			}
+			Console.WriteLine(go.name + " has no member " + member);
 		}
 
 		/// <summary>The text of every active Text: what a player reads on the screen.</summary>

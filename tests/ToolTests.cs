@@ -9,35 +9,29 @@ public class ToolTests : Harness
     [Fact]
     public void TheLevelEditorSavesARoomTheGameReadsAndLoadsItBack()
     {
+        // As README says: a scratch folder holding a copy of Assets.
         string folder = Path.Combine(DataDir, "editor");
-        string rooms = Path.Combine(folder, "Assets", "Resources", "Levels", "MinionRooms", "easy");
-        Directory.CreateDirectory(rooms);
+        string assets = Path.GetDirectoryName(Resources.Root);
+        foreach (var f in Directory.GetFiles(assets, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(folder, "Assets", Path.GetRelativePath(assets, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to);
+        }
         string cwd = Directory.GetCurrentDirectory();
-        Resources.Root.ToString();
         Directory.SetCurrentDirectory(folder);
+        Resources.Root = null;
         try
         {
             Start("LevelEditor");
-            Run("send LevelEditor AddWave", "send LevelEditor AddWave", "send Wave1 AddEnemy Biker", "send Wave2 AddEnemy BigDrone", "send Biker(Clone) AddWayPoint");
-            var point = Engine.Find("Biker(Clone)").GetComponentsInChildren<RouteEntry>()[1];
-            point.transform.position = new Vector3(1.5f, 2f);
-            point.walkDuration = 2;
-            point.standTime = 1;
-            point.lazer = true;
-            point.lazerTo = new Vector2(0, -3);
-            point.shoot = true;
-            Run("send LevelEditor set_FileName level77", "send LevelEditor Save");
-            string saved = File.ReadAllText(Path.Combine(rooms, "level77.xml"));
-
-            var wave = (WaveConfig)typeof(WaveConfigMaker).GetMethod("CreateEnemyWave", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(new WaveConfigMaker(), new object[] { new TextAsset(saved), false });
-            Assert.Equal(new[] { "Biker", "BigDrone" }, wave.EnemyConfigs.Select(e => e.name));
-            Assert.Equal(new[] { 1, 2 }, wave.EnemyConfigs.Select(e => e.subwave));
-            Assert.Equal(1.5f, wave.EnemyConfigs[0].movementDestinations[1].x);
+            Run("send LevelEditor AddWave", "send LevelEditor AddWave", "send Wave1 AddEnemy Biker", "send Wave2 AddEnemy BigDrone", "send Biker(Clone) AddWayPoint",
+                "set WayPoint(Clone) position 1.5 2", "set WayPoint(Clone) walkDuration 2", "set WayPoint(Clone) standTime 1",
+                "set WayPoint(Clone) lazer true", "set WayPoint(Clone) lazerTo 0 -3", "set WayPoint(Clone) shoot true");
+            Assert.Contains("cannot use Dragon", Run("send Wave1 AddEnemy Dragon"));
+            Run("set LevelEditor FileName level77", "send LevelEditor Save");
 
             var editor = Find<LevelEditorObject>("LevelEditor");
-            editor.FileToLoad = new TextAsset(saved);
-            Run("send LevelEditor Load");
+            Run("set LevelEditor FileToLoad Levels/MinionRooms/easy/level77", "send LevelEditor Load");
             var enemies = editor.GetComponentsInChildren<EnemyEditorObject>();
             Assert.Equal(new[] { EnemyType.Biker, EnemyType.BigDrone }, enemies.Select(e => e.Enemy));
             var loaded = enemies[0].GetComponentsInChildren<RouteEntry>();
@@ -46,19 +40,29 @@ public class ToolTests : Harness
             Assert.True(loaded[1].lazer && loaded[1].shoot);
             Assert.Equal(1f, loaded[1].standTime);
             Assert.Equal(2f, loaded[1].walkDuration);
+
+            Start("1", beforeStart: () => ApplicationModel.DevInput.Room = "77");
+            Run("wait 0.1");
+            var biker = GameController.Instance.AliveEnemies.Single(e => !e.IsDead).enemyConfig;
+            Assert.Equal("Biker", biker.name);
+            Assert.Equal(new[] { 1.5f, 2f }, new[] { biker.movementDestinations[1].x, biker.movementDestinations[1].y });
+            Assert.Equal(2, GameController.Instance.levelConfig.WaveConfigs[0].EnemyConfigs.Single(e => e.name == "BigDrone").subwave);
         }
-        finally { Directory.SetCurrentDirectory(cwd); }
+        finally
+        {
+            Directory.SetCurrentDirectory(cwd);
+            Resources.Root = null;
+        }
     }
 
     [Fact]
     public void TheTauntTestBenchPagesTheChosenConversationAndBlinksTheProgressMarker()
     {
         Start("TauntSceneTest");
-        Find<TauntSceneTestController>("TauntSceneTestController").enemy = "Viper";
-        Run("wait 0.2", "send TauntSceneTestController StartTauntScene");
+        Run("set TauntSceneTestController enemy Brute", "set TauntSceneTestController conversationNumber 1", "wait 0.2", "send TauntSceneTestController StartTauntScene");
         var scene = Object.FindObjectOfType<TauntSceneTest>();
-        Assert.Equal(TauntSceneUtil.Instance.Texts[0], scene.speechBubbleText.text);
-        Assert.Equal("Viper", scene.bossName.text);
+        Assert.Equal(I18N.Instance.Get("taunt.Brute.2.1"), scene.speechBubbleText.text);
+        Assert.Equal("Brute", scene.bossName.text);
         Assert.NotNull(scene.characterImage.sprite);
         Assert.Equal(0f, Time.timeScale);
         Run("wait 0.4");

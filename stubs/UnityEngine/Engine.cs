@@ -331,7 +331,7 @@ namespace UnityEngine.Headless
 			return found;
 		}
 
-		static object Convert(object v, Type t)
+		public static object Convert(object v, Type t)
 		{
 			if (v == null || t.IsInstanceOfType(v)) return v;
 			if (t.IsEnum && v is string) return Enum.Parse(t, (string)v, true);

@@ -248,11 +248,12 @@ namespace UnityEngine
 		public static bool Approximately(float a, float b) { return Math.Abs(a - b) < 1e-6f * Math.Max(1f, Math.Max(Math.Abs(a), Math.Abs(b))); }
 	}
 
-	/// <summary>Seedable; the same seed repeats the same sequence (not Unity's own numbers).</summary>
+	/// <summary>Seedable; the same seed repeats the same sequence (not Unity's own numbers). Each start
+	/// takes a new seed, as the engine does.</summary>
 	public static class Random
 	{
-		static System.Random rng = new System.Random(12345);
-		static int currentSeed = 12345;
+		static int currentSeed = Environment.TickCount;
+		static System.Random rng = new System.Random(currentSeed);
 		public static int seed { get { return currentSeed; } set { currentSeed = value; rng = new System.Random(value); } }
 		public static void InitState(int s) { seed = s; }
 		public static float value { get { return (float)rng.NextDouble(); } }
