@@ -57,6 +57,12 @@ namespace Host
 			gc.rampageContainer = Obj("rampageContainer", canvas.transform, true);
 			Add<Text>("rampageTxt", gc.rampageContainer.transform);
 			AnimationEvents.AddAction(gc.rampageContainer.AddComponent<Animator>(), "enter", 2f, go => go.SetActive(false));
+			gc.unicornBubbleContainer = Obj("unicornBubbleContainer", canvas.transform, true);
+			gc.unicornBubbleAnim = gc.unicornBubbleContainer.AddComponent<Animator>();
+			AnimationEvents.AddAction(gc.unicornBubbleAnim, "hide", 0.3f, go => go.SetActive(false));
+			gc.unicornBubble = Obj("unicornBubble", gc.unicornBubbleContainer.transform, true);
+			gc.unicornBubbleTxt = Add<Text>("unicornBubbleTxt", gc.unicornBubble.transform);
+			gc.unicornBubbleContainer.SetActive(false);
 			gc.itemIdInput = Add<InputField>("itemIdInput", canvas.transform);
 			Button("spawnItemBtn", canvas.transform, gc.SpawnItem);
 			gc.highScoreTxt = Add<Text>("highScoreTxt", canvas.transform);
@@ -128,6 +134,8 @@ namespace Host
 			body.AddComponent<HeroDie>();
 			AnimationEvents.Add(ctrl.heroAnim, "die", 1.5f, "HandleDeathScene");
 			AnimationEvents.Add(ctrl.heroAnim, "resurrect", 1f, "ResurrectDone");
+			AnimationEvents.Add(ctrl.heroAnim, "resurrect", 0.1f, "ShowUnicornSpeechBubble");
+			AnimationEvents.Add(ctrl.heroAnim, "resurrect", 0.7f, "HideUnicornSpeechBubble");
 
 			var hud = Obj("HUD", canvas, true);
 			ctrl.passiveItemsContainer = Obj("passiveItemsContainer", hud.transform, true);

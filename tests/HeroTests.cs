@@ -244,7 +244,11 @@ public class HeroTests : Harness
         WalkToTheMiddle();
         Hero.HeroHealth.Hit(100f, null);
         Assert.True(Hero.HeroHealth.FakeDead);
-        Run("wait 4");
+        Run("wait 2");
+        Assert.True(Game.unicornBubbleContainer.activeInHierarchy);
+        Assert.Equal(I18N.Instance.Get("resurrect"), Game.unicornBubbleTxt.text);
+        Run("wait 2");
+        Assert.False(Game.unicornBubbleTxt.gameObject.activeInHierarchy);
         Assert.False(Hero.HeroHealth.IsDead);
         Assert.Equal(1f, Hero.HeroHealth.CurrentHealth);
         Assert.Equal(GamePhase.Playing, Game.CurrentGamePhase);

@@ -270,6 +270,7 @@ public class RunTests : Harness
         Assert.Equal(I18N.Instance.Get("game_finished_unicorn.6"), Game.unicornBubbleTxt.text);
         Run("wait 5");
         Assert.Equal(GamePhase.Playing, Game.CurrentGamePhase);
+        Assert.False(Game.unicornBubbleTxt.gameObject.activeInHierarchy);
         Assert.Equal(7, Game.currentLevelNumber);
     }
 
