@@ -43,7 +43,6 @@ namespace Host
 			var parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 			if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
 			Console.WriteLine("> " + line.Trim());
-			var words = line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
 			GameObject go;
 			switch (parts[0])
 			{
@@ -88,6 +87,7 @@ namespace Host
 					break;
 				case "send":
 				case "set":
+					var words = line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
 					go = Find(words[1]);
 					try
 					{
