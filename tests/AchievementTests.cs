@@ -5,8 +5,6 @@ using Xunit;
 
 public class AchievementTests : Harness
 {
-    static GameController Game { get { return GameController.Instance; } }
-
     static void SteamUser()
     {
         PlayerPrefs.SetInt("UserID", 4242);
@@ -27,9 +25,7 @@ public class AchievementTests : Harness
     void StartRunAsSteamUser(bool online)
     {
         Steamworks.SteamAPI.Asked.Clear();
-        Start("1", beforeStart: SteamUser);
-        Game.spawnEnemies = false;
-        Run("wait 1");
+        StartEmptyRoom(SteamUser);
         ApplicationModel.UserInfo.IsOnline = online;
         SteamManager.Instance.useSteam = online;
     }

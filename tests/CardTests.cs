@@ -6,8 +6,6 @@ using Xunit;
 
 public class CardTests : Harness
 {
-    static GameController Game { get { return GameController.Instance; } }
-
     static string Decrypted(string file) { return EncryptionUtil.Decrypt(FileAccessUtil.ReadAllText(file)); }
 
     static string ServerCards(int userId)

@@ -53,6 +53,16 @@ public abstract class Harness : IDisposable
         Host.Runner.Start(scene, DataDir, true, steam);
     }
 
+    protected static GameController Game { get { return GameController.Instance; } }
+
+    /// <summary>The game scene with its enemy spawning off, so play starts at once in an empty room.</summary>
+    protected void StartEmptyRoom(Action beforeStart = null, bool online = false)
+    {
+        Start("1", online, beforeStart);
+        Game.spawnEnemies = false;
+        Run("wait 1");
+    }
+
     static readonly Dictionary<FieldInfo, object> startValues = new Dictionary<FieldInfo, object>();
 
     /// <summary>Every static field of the game and the plugins back to the value it had when the

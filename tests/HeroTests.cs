@@ -6,16 +6,7 @@ using Xunit;
 
 public class HeroTests : Harness
 {
-    static GameController Game { get { return GameController.Instance; } }
     static HeroController Hero { get { return HeroController.Instance; } }
-
-    /// <summary>The game scene with its enemy spawning off, so play starts at once in an empty room.</summary>
-    void StartEmptyRoom()
-    {
-        Start("1");
-        Game.spawnEnemies = false;
-        Run("wait 1");
-    }
 
     /// <summary>Holds the left mouse on the middle of the room, where spawned items lie.</summary>
     void WalkToTheMiddle(string seconds = "2") { Run("mouse 960 560 0 " + seconds); }
@@ -298,9 +289,7 @@ public class HeroTests : Harness
     [Fact]
     public void LeavingADailyRunFromThePauseSubmitsTheScoreToTheServer()
     {
-        Start("1", online: true, beforeStart: () => { ApplicationModel.CurrentGameMode = GameMode.DailyRun; ApplicationModel.Seed = "5eed"; });
-        Game.spawnEnemies = false;
-        Run("wait 1");
+        StartEmptyRoom(() => { ApplicationModel.CurrentGameMode = GameMode.DailyRun; ApplicationModel.Seed = "5eed"; }, online: true);
         Game.MinionsKilled = 4;
         Run("click pauseBtn", "wait 0.5", "click exitBtn", "wait 2");
         Assert.Equal(0, Application.loadedLevel);

@@ -6,8 +6,6 @@ using Xunit;
 
 public class RunTests : Harness
 {
-    static GameController Game { get { return GameController.Instance; } }
-
     /// <summary>The game scene as the host builds it, through the boss's taunt into the first room.</summary>
     protected void StartRun(System.Action beforeStart = null)
     {

@@ -6,14 +6,10 @@ using Xunit;
 
 public class ScoreTests : Harness
 {
-    static GameController Game { get { return GameController.Instance; } }
-
     /// <summary>The game scene in the given mode, the room left empty, then the hero killed.</summary>
     void DieInARun(GameMode mode, int minions)
     {
-        Start("1", beforeStart: () => { ManualUser(1, "Anna"); ApplicationModel.CurrentGameMode = mode; ApplicationModel.Seed = "5eed"; });
-        Game.spawnEnemies = false;
-        Run("wait 1");
+        StartEmptyRoom(() => { ManualUser(1, "Anna"); ApplicationModel.CurrentGameMode = mode; ApplicationModel.Seed = "5eed"; });
         Game.MinionsKilled = minions;
         HeroController.Instance.HeroHealth.Hit(100f, null);
         Run("wait 6");
@@ -126,9 +122,7 @@ public class ScoreTests : Harness
     public void BehindSteamsStartUpCheckADailyScoreIsUploadedToTheLeaderboard()
     {
         Steamworks.SteamAPI.Asked.Clear();
-        Start("1", online: true, beforeStart: () => { ManualUser(1, "Anna"); ApplicationModel.CurrentGameMode = GameMode.DailyRun; ApplicationModel.Seed = "5eed"; });
-        Game.spawnEnemies = false;
-        Run("wait 1");
+        StartEmptyRoom(() => { ManualUser(1, "Anna"); ApplicationModel.CurrentGameMode = GameMode.DailyRun; ApplicationModel.Seed = "5eed"; }, online: true);
         SteamManager.Instance.useSteam = true;
         typeof(SteamManager).GetField("LeaderboardScoreUploaded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
             .SetValue(SteamManager.Instance, Steamworks.CallResult<Steamworks.LeaderboardScoreUploaded_t>.Create());
