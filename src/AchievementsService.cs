@@ -121,17 +121,20 @@ public class AchievementsService
 
     public void ReportBossKill(string bossID)
     {
-        if (PlayerStatistics.BossKills.ContainsKey(bossID))
+        lock (writePlayerStatsLock)
         {
-            PlayerStatistics.BossKills[bossID] = PlayerStatistics.BossKills[bossID] + 1;
-        }
-        else
-        {
-            PlayerStatistics.BossKills.Add(bossID, 1);
+            if (PlayerStatistics.BossKills.ContainsKey(bossID))
+            {
+                PlayerStatistics.BossKills[bossID] = PlayerStatistics.BossKills[bossID] + 1;
+            }
+            else
+            {
+                PlayerStatistics.BossKills.Add(bossID, 1);
+            }
         }
 
         // The stats file is written on a background thread while the dictionaries stay live here;
-        // writes to the file are serialized by writePlayerStatsLock.
+        // writePlayerStatsLock keeps their changes out of the writer's enumeration.
         new Thread(() => { WritePlayerStats(); }).Start();
         List<AchievementConfig> uniqueBossConfigs = GetConfigsForType(AchievementType.UniqueBossKills);
         for (int i = 0; i < uniqueBossConfigs.Count; i++)
@@ -180,13 +183,16 @@ public class AchievementsService
         // passive.
         if (itemID.StartsWith("a"))
         {
-            if (PlayerStatistics.ActiveItemPickUps.ContainsKey(itemID))
+            lock (writePlayerStatsLock)
             {
-                PlayerStatistics.ActiveItemPickUps[itemID] = PlayerStatistics.ActiveItemPickUps[itemID] + 1;
-            }
-            else
-            {
-                PlayerStatistics.ActiveItemPickUps.Add(itemID, 1);
+                if (PlayerStatistics.ActiveItemPickUps.ContainsKey(itemID))
+                {
+                    PlayerStatistics.ActiveItemPickUps[itemID] = PlayerStatistics.ActiveItemPickUps[itemID] + 1;
+                }
+                else
+                {
+                    PlayerStatistics.ActiveItemPickUps.Add(itemID, 1);
+                }
             }
 
             new Thread(() => { WritePlayerStats(); }).Start();
@@ -206,13 +212,16 @@ public class AchievementsService
         }
         else
         {
-            if (PlayerStatistics.PassiveItemPickUps.ContainsKey(itemID))
+            lock (writePlayerStatsLock)
             {
-                PlayerStatistics.PassiveItemPickUps[itemID] = PlayerStatistics.PassiveItemPickUps[itemID] + 1;
-            }
-            else
-            {
-                PlayerStatistics.PassiveItemPickUps.Add(itemID, 1);
+                if (PlayerStatistics.PassiveItemPickUps.ContainsKey(itemID))
+                {
+                    PlayerStatistics.PassiveItemPickUps[itemID] = PlayerStatistics.PassiveItemPickUps[itemID] + 1;
+                }
+                else
+                {
+                    PlayerStatistics.PassiveItemPickUps.Add(itemID, 1);
+                }
             }
 
             new Thread(() => { WritePlayerStats(); }).Start();
@@ -405,12 +414,16 @@ public class AchievementsService
         }
 
         stats.PassiveItemPickUps = bosses;
+        stats.FinalBossKills = node["finalBossKills"].AsInt;
         return stats;
     }
 
     private void WritePlayerStats()
     {
-        WritePlayerStats(PlayerStatistics);
+        lock (writePlayerStatsLock)
+        {
+            WritePlayerStats(PlayerStatistics);
+        }
     }
 
     /// <summary>
@@ -444,6 +457,7 @@ public class AchievementsService
             itemsArray.Add("item", itemNode);
         }
 
+        rootNode.Add("finalBossKills", new JSONData(_playerStats.FinalBossKills));
         rootNode.Add("uniquePassiveItems", passiveItemsArray);
         foreach (var pair in _playerStats.PassiveItemPickUps)
         {
@@ -486,8 +500,8 @@ public class AchievementsService
     }
 
     /// <summary>
-    /// Only IDs present in the file are loaded; config entries added after the file was created
-    /// have no entry and the report methods' dictionary lookups would throw for them.
+    /// IDs present in the file are loaded; config entries added after the file was created start
+    /// as not done and not submitted.
     /// </summary>
     private Dictionary<string, PlayerAchievement> LoadPlayerAchievements()
     {
@@ -516,6 +530,14 @@ public class AchievementsService
             achievement.Done = node["achievements"][i]["done"].AsBool;
             achievement.Submitted = node["achievements"][i]["submitted"].AsBool;
             achievements.Add(achievement.ID, achievement);
+        }
+
+        foreach (KeyValuePair<string, AchievementConfig> pair in AchievementConfigs)
+        {
+            if (!achievements.ContainsKey(pair.Key))
+            {
+                achievements.Add(pair.Key, new PlayerAchievement(pair.Key, false, false));
+            }
         }
 
         return achievements;

@@ -39,7 +39,7 @@ public class BackendService
         }
         else
         {
-            return "http://game-backend.example:8080/rest/";
+            return "http://game-backend.example:8080/rest";
         }
     }
 

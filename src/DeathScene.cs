@@ -207,7 +207,7 @@ public class DeathScene : SceneController
 
     public void FadeInBossesScoreBorder(float value)
     {
-        bossesScoreBorder.color = new Color(minionsScoreBorder.color.r, minionsScoreBorder.color.g, minionsScoreBorder.color.b, value);
+        bossesScoreBorder.color = new Color(bossesScoreBorder.color.r, bossesScoreBorder.color.g, bossesScoreBorder.color.b, value);
     }
 
     public void FadeInPassiveScore(float value)

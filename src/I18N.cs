@@ -132,7 +132,7 @@ public class I18N
             }
             catch (KeyNotFoundException)
             {
-                return "KEY_NOT_FOUND (" + key + ")";
+                return returnKey ? key : "KEY_NOT_FOUND (" + key + ")";
             }
         }
     }

@@ -1252,6 +1252,7 @@ public class MenuScreenController : SceneController, OverlayObserver
         // Settings and credits share the slot to the left of the home panel, so settings is
         // switched off once credits has arrived.
         settingsContainer.SetActive(false);
+        homeContainer.SetActive(false);
         creditsActive = true;
         homeActive = false;
 

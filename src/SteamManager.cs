@@ -200,7 +200,7 @@ class SteamManager : MonoBehaviour
 
 		    // OverlayActive stays true for 0.1 seconds after closing, while observers hear of the
 		    // close at once.
-		    this.StartCoroutine(this.DeactivateOverlayDelayed());
+		    this.StartCoroutine("DeactivateOverlayDelayed");
 
 			for (int i = 0; i < overlayObservers.Count; i++) {
 				if (overlayObservers[i] != null) {

@@ -21,11 +21,16 @@ public class AchievementTests : Harness
         Run("mouse 960 560 0 2", "mouse 960 900 0 1");
     }
 
-    /// <summary>The game scene for a Steam user; online means signed in behind Steam's start-up check.</summary>
-    void StartRunAsSteamUser(bool online)
+    /// <summary>The game scene for a Steam user, whose stats or achievements file holds what is given;
+    /// online means signed in behind Steam's start-up check.</summary>
+    void StartRunAsSteamUser(bool online, string file = null, string json = null)
     {
         Steamworks.SteamAPI.Asked.Clear();
-        StartEmptyRoom(SteamUser);
+        StartEmptyRoom(() =>
+        {
+            SteamUser();
+            if (file != null) FileAccessUtil.WriteAllText(file, EncryptionUtil.Encrypt(json));
+        });
         ApplicationModel.UserInfo.IsOnline = online;
         SteamManager.Instance.useSteam = online;
     }
@@ -33,7 +38,7 @@ public class AchievementTests : Harness
     [Fact]
     public void AnOnlineSteamUsersAchievementsAreSubmittedToSteamAndKept()
     {
-        StartRunAsSteamUser(true);
+        StartRunAsSteamUser(true, "playerStats_4242.txt", "{\"finalBossKills\":\"1\"}");
         PickUp("a2");
         PickUp("p4");
         Assert.Contains("SetAchievement ACH_UNIQUEACTIVEITEMS", Steamworks.SteamAPI.Asked);
@@ -54,12 +59,13 @@ public class AchievementTests : Harness
         Assert.Contains("SetAchievement ACH_UNIQUEBOSSKILLS", Steamworks.SteamAPI.Asked);
         Assert.Contains("SetAchievement ACH_KILLEDFINALBOSS", Steamworks.SteamAPI.Asked);
         Assert.Contains("\"bossID\":\"Viper\",\"kills\":\"1\"", Decrypted("playerStats_4242.txt"));
+        Assert.Contains("\"finalBossKills\":\"2\"", Decrypted("playerStats_4242.txt"));
     }
 
     [Fact]
     public void AnOfflineUsersAchievementsAreStoredButNotSubmitted()
     {
-        StartRunAsSteamUser(false);
+        StartRunAsSteamUser(false, "playerAchievements_4242.txt", "{\"achievements\":[]}");
         PickUp("a2");
         Assert.DoesNotContain(Steamworks.SteamAPI.Asked, a => a.StartsWith("SetAchievement"));
         Assert.Contains("{\"acid\":\"ac5\",\"done\":\"true\",\"submitted\":\"false\"}", Decrypted("playerAchievements_4242.txt").ToLower());

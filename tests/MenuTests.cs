@@ -199,11 +199,11 @@ public class MenuTests : Harness
     public void CreditsLogoLinksAndQuit()
     {
         Start();
-        Run("wait 7", "click creditsButton", "wait 1");
+        Run("wait 7", "click alrenixLogo", "click pridaLixLogo");
+        Assert.Contains("Application.OpenURL http", Log);
+        Run("click creditsButton", "wait 1");
         Assert.True((bool)Field(Menu, "creditsActive"));
         Assert.Contains("PROGRAMMING", Screen());
-        Run("click alrenixLogo", "click pridaLixLogo");
-        Assert.Contains("Application.OpenURL http", Log);
         Run("click creditsBackBtn", "wait 1");
         Assert.False((bool)Field(Menu, "creditsActive"));
         Run("click exitButton");
