@@ -146,9 +146,7 @@ public class HeroController : HitIndicatorBase
         // destroy passive items
         for (int i = 0, n = passiveItemsContainer.transform.childCount; i < n; i++)
         {
-            // The count comes from passiveItemsContainer but children are taken from this object's
-            // own transform.
-            Destroy(transform.GetChild(i).gameObject);
+            Destroy(passiveItemsContainer.transform.GetChild(i).gameObject);
         }
 
         // destroy active item

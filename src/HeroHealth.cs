@@ -239,11 +239,12 @@ public class HeroHealth : Healthable
 	}
 
 	/// <summary>
-	/// The conversion is skipped entirely when there are not enough current hearts to pay for it.
+	/// The conversion is skipped entirely when the current hearts cannot pay for it and leave the
+	/// hero some health.
 	/// </summary>
 	public void ConvertHeartsToShields(float hearts, float shields)
 	{
-		if (CurrentHealth < hearts)
+		if (CurrentHealth <= hearts)
 		{
 			return;
 		}
@@ -256,6 +257,9 @@ public class HeroHealth : Healthable
 
 		BuildHearts();
 		BuildShields();
+		RefreshHearts();
+		RefreshShields();
+		NewHeartPlaceholder.transform.SetAsLastSibling();
 	}
 
 	public void ConvertShieldsToHearts(float shields, float hearts)
@@ -273,6 +277,9 @@ public class HeroHealth : Healthable
 
 		BuildHearts();
 		BuildShields();
+		RefreshHearts();
+		RefreshShields();
+		NewHeartPlaceholder.transform.SetAsLastSibling();
 	}
 
 	public override void Hit(float damage)
@@ -581,6 +588,7 @@ public class HeroHealth : Healthable
 		HeroController.Instance.IsIndestructable = true;
 		HeroController.Instance.shadow.SetActive(true);
 		IsDead = false;
+		FakeDead = false;
 		TotalHealth = _totalHearts;
 		CurrentHealth = _currentHearts;
 		totalShields = _shields;

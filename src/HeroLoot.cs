@@ -52,7 +52,8 @@ public class HeroLoot : MonoBehaviour
 		if (other.CompareTag("Item"))
 		{
 			Item item = other.GetComponent<Item>();
-			if (item is ActiveItem)
+			// Only the item whose timer is shown counts the hover time.
+			if (item is ActiveItem && (other.gameObject == activeItemHovering || HeroController.Instance.LootedActiveItem == null))
 			{
 				activeItemHoverTime += Time.deltaTime;
 				itemPickupProgress.fillAmount = activeItemHoverTime / 0.8f;
@@ -63,6 +64,7 @@ public class HeroLoot : MonoBehaviour
 				{
 					ItemPickupStatus = false;
 					itemPickupTimerAnim.SetTrigger("Hide");
+					activeItemHoverTime = 0;
 					Loot(other, false);
 				}
 			}
@@ -74,7 +76,7 @@ public class HeroLoot : MonoBehaviour
 		if (other.CompareTag("Item"))
 		{
 			Item item = other.GetComponent<Item>();
-			if (item is ActiveItem)
+			if (item is ActiveItem && other.gameObject == activeItemHovering)
 			{
 				activeItemHovering = null;
 				activeItemHoverTime = 0;

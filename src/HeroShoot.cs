@@ -114,7 +114,6 @@ public class HeroShoot : MonoBehaviour
     private void HandleShootInternal(float middleOffset)
     {
         audioSource.pitch = UnityEngine.Random.Range(0.9f, 1.1f);
-        audioSource.PlayOneShot(audioShoot);
         muzzleAnim.SetBool("shoot", true);
         // One casing per bullet.
         ProduceShells(BulletCount);

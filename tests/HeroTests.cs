@@ -91,6 +91,16 @@ public class HeroTests : Harness
         Assert.False(first);
         Run("wait 0.5");
         Assert.False(Hero.HeroLoot.itemPickupTimerAnim.gameObject.activeSelf);
+
+        Spawn("a5");
+        Spawn("a6");
+        WalkToTheMiddle("0.5");
+        Assert.Equal("a4", Hero.LootedActiveItem.ItemConfig.ID);
+        WalkToTheMiddle("0.5");
+        var second = Hero.LootedActiveItem;
+        Assert.NotEqual("a4", second.ItemConfig.ID);
+        WalkToTheMiddle("0.5");
+        Assert.Same(second, Hero.LootedActiveItem);
     }
 
     [Fact]

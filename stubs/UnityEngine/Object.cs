@@ -215,6 +215,7 @@ namespace UnityEngine
 		public Transform root { get { var t = this; while (t.parentInternal != null) t = t.parentInternal; return t; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int i) { return children[i]; }
+		public void SetAsLastSibling() { if (parentInternal != null) { parentInternal.children.Remove(this); parentInternal.children.Add(this); } }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 		public Transform Find(string n) { return children.FirstOrDefault(c => c.name == n); }
 
