@@ -800,8 +800,9 @@ public class GameController : MonoBehaviour, OverlayObserver {
 	public IEnumerator ClearItems() {
 		yield return null;
 		for (var i = 0; i < DroppedItems.Count; i++) {
-			Item item = DroppedItems[i].GetComponent<Item>();
-			if (item && !item.IsLooted) {
+			// An entry whose object is already gone is dropped from the list as well.
+			Item item = DroppedItems[i] ? DroppedItems[i].GetComponent<Item>() : null;
+			if (!DroppedItems[i] || (item && !item.IsLooted)) {
 				if (DroppedItems[i] && DroppedItems[i].GetComponent<Item>() != null) {
 					DroppedItems[i].GetComponent<Item> ().Clear ();
 				}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -57,7 +58,7 @@ public class ItemFactory {
 	/// <summary>
 	/// Every &lt;item&gt; element needs id, prefab, dmg, cooldown, duration and ranking attributes.
 	/// A missing one makes GetNamedItem return null and the load throws. Numbers are parsed with
-	/// the current culture.
+	/// the invariant culture.
 	/// </summary>
 	private void InitActiveItemConfig (string activeItemXml) {
 		XmlDocument xmlDoc = new XmlDocument ();
@@ -72,9 +73,9 @@ public class ItemFactory {
 			itemConfig.ID = atrributes.GetNamedItem ("id").Value;
 			itemConfig.Prefab = atrributes.GetNamedItem ("prefab").Value;
 			itemConfig.Text = I18N.Instance.Get ("item_" + atrributes.GetNamedItem ("id").Value + "_text");
-			itemConfig.Damage = System.Convert.ToSingle (atrributes.GetNamedItem ("dmg").Value);
-			itemConfig.Cooldown = System.Convert.ToSingle (atrributes.GetNamedItem ("cooldown").Value);
-			itemConfig.Duration = System.Convert.ToSingle (atrributes.GetNamedItem ("duration").Value);
+			itemConfig.Damage = System.Convert.ToSingle (atrributes.GetNamedItem ("dmg").Value, CultureInfo.InvariantCulture);
+			itemConfig.Cooldown = System.Convert.ToSingle (atrributes.GetNamedItem ("cooldown").Value, CultureInfo.InvariantCulture);
+			itemConfig.Duration = System.Convert.ToSingle (atrributes.GetNamedItem ("duration").Value, CultureInfo.InvariantCulture);
 			itemConfig.Ranking = System.Convert.ToInt32 (atrributes.GetNamedItem ("ranking").Value);
 			activeItems.Add (itemConfig);
 		}
@@ -319,7 +320,7 @@ public class ItemFactory {
 	public GameObject BuildShotModifier (int currentLevel) {
 		ItemConfig itemConfig = new ItemConfig ();
 		itemConfig.Name = I18N.Instance.Get ("item_s" + (currentLevel + 1) + "_name");
-		itemConfig.ID = "s" + currentLevel + 1;
+		itemConfig.ID = "s" + (currentLevel + 1);
 		itemConfig.Prefab = string.Empty;
 		itemConfig.Ranking = 1;
 		itemConfig.Text = I18N.Instance.Get ("item_s" + (currentLevel + 1) + "_text").ToUpper ();

@@ -208,15 +208,15 @@ public class LevelConfig
         {
             // Each drop goes to a randomly picked enemy in a randomly picked wave, so one enemy
             // can collect several drops.
-            WaveConfig randomWave = WaveConfigs[Random.Range(0, WaveConfigs.Count - 1)];
-            EnemyConfig randomEnemy = randomWave.EnemyConfigs[Random.Range(0, randomWave.EnemyConfigs.Count - 1)];
+            WaveConfig randomWave = WaveConfigs[Random.Range(0, WaveConfigs.Count)];
+            EnemyConfig randomEnemy = randomWave.EnemyConfigs[Random.Range(0, randomWave.EnemyConfigs.Count)];
             randomEnemy.ItemsToDrop.Add(itemsToDrop[i]);
         }
 
         for (int i = 0; i < refillsToDrop.Count; i++)
         {
-            WaveConfig randomWave = WaveConfigs[Random.Range(0, WaveConfigs.Count - 1)];
-            EnemyConfig randomEnemy = randomWave.EnemyConfigs[Random.Range(0, randomWave.EnemyConfigs.Count - 1)];
+            WaveConfig randomWave = WaveConfigs[Random.Range(0, WaveConfigs.Count)];
+            EnemyConfig randomEnemy = randomWave.EnemyConfigs[Random.Range(0, randomWave.EnemyConfigs.Count)];
             randomEnemy.RefillsToDrop.Add(refillsToDrop[i]);
         }
     }

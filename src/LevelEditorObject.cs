@@ -91,9 +91,9 @@ public class LevelEditorObject : MonoBehaviour
 				enemy.Attributes.Append (CreateAttribute (xmlDocument, "shootsAtPosition", "" + enemies [j].shootsAtPosition));
 				enemy.Attributes.Append (CreateAttribute (xmlDocument, "respawnatstart", "" + enemies [j].respawnAtStart));
 
-				// Optional attributes are written only when positive, so zero values are left out
-				// and Load keeps the component defaults.
-				if (enemies [j].yModifier > 0) {
+				// Optional attributes are written only when set (yModifier when not zero, the others
+				// when positive), so unset values are left out and Load keeps the component defaults.
+				if (enemies [j].yModifier != 0) {
 					enemy.Attributes.Append (CreateAttribute (xmlDocument, "yModifier", "" + enemies [j].yModifier));
 				}
 				if (enemies [j].missileEverySeconds > 0) {

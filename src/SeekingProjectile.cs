@@ -20,11 +20,13 @@ public class SeekingProjectile : Projectile {
 			Target = EnemyUtils.FindNearestEnemy (transform.position);
 		}
 
-		//aim towards target;
-		Quaternion lookTo = Quaternion.LookRotation (transform.position - Target.transform.position, Vector3.forward);
-		lookTo.x = 0f;
-		lookTo.y = 0f;
-		transform.rotation = lookTo;
+		//aim towards target, if any enemy is left; else fly on as aimed
+		if (Target) {
+			Quaternion lookTo = Quaternion.LookRotation (transform.position - Target.transform.position, Vector3.forward);
+			lookTo.x = 0f;
+			lookTo.y = 0f;
+			transform.rotation = lookTo;
+		}
 		
 		//move towards target
 		transform.Translate (MoveSpeed * Time.deltaTime);

@@ -12,7 +12,7 @@ public class SinusProjectile : Projectile
 
     public float Frequency { get; set; }
 
-    float startTime = Time.time;
+    float startTime;
 
     float index = 0;
 

@@ -180,7 +180,8 @@ public class TileGenerator: MonoBehaviour {
 
         MeshRenderer meshRenderer = _plane.GetComponent<MeshRenderer>();
         // This writes to the shared material, so every renderer using that material shows the new
-        // texture.
+        // texture. The texture it replaces is released.
+        Destroy(meshRenderer.sharedMaterials[0].mainTexture);
         meshRenderer.sharedMaterials[0].mainTexture = newTexture;
     }
 

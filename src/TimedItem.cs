@@ -53,9 +53,12 @@ public abstract class TimedItem : ActiveItem
 				HeroController.Instance.activeItemUI.fillAmount = GetColldownPercent ();
 			}
 			//inactive
-			else if (LastTrigger + ItemConfig.Duration < Time.time && Time.time > LastTrigger + ItemConfig.Duration + HeroController.Instance.CoolDown.Amount && isInCooldown) {
-				// Requiring isInCooldown keeps this from resetting the dial every frame once the
-				// item is idle.
+			else if (LastTrigger + ItemConfig.Duration < Time.time && Time.time > LastTrigger + ItemConfig.Duration + HeroController.Instance.CoolDown.Amount && (isInCooldown || isActive)) {
+				// Requiring isInCooldown or isActive keeps this from resetting the dial every frame
+				// once the item is idle. An item still active here skipped the cooldown window (a
+				// zero cooldown or one long frame), so it is stopped through the cooldown first.
+				if (isActive)
+					InitCoolDown ();
 				InitInActive ();
 			} 
 

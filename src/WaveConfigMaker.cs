@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -56,12 +57,12 @@ public class WaveConfigMaker
                     spawnPercentChance = System.Convert.ToInt16(enemyAttributes.GetNamedItem("spawnPercentChance").Value);
                 }
 
-                // The int overload of Random.Range excludes its upper bound, so rolls run 1..99
+                // The int overload of Random.Range excludes its upper bound, so rolls run 0..99
                 // and the enemy spawns only when the roll is below the chance. 100 (the default)
-                // or more always spawns, 30 spawns on 29 of 99 rolls, and 1 or less never spawns.
+                // or more always spawns, 30 spawns on 30 of 100 rolls, and 0 or less never spawns.
                 // A non-numeric value throws FormatException, and a value above 32767 throws
                 // OverflowException.
-                if (Random.Range(1, 100) >= spawnPercentChance)
+                if (Random.Range(0, 100) >= spawnPercentChance)
                 {
                     continue;
                 }
@@ -76,11 +77,11 @@ public class WaveConfigMaker
                     repeatTimes = System.Convert.ToInt16(enemyAttributes.GetNamedItem("repeatTimes").Value);
                     if (enemyAttributes.GetNamedItem("xModifier") != null)
                     {
-                        xModifier = System.Convert.ToSingle(enemyAttributes.GetNamedItem("xModifier").Value);
+                        xModifier = System.Convert.ToSingle(enemyAttributes.GetNamedItem("xModifier").Value, CultureInfo.InvariantCulture);
                     }
                     if (enemyAttributes.GetNamedItem("yModifier") != null)
                     {
-                        yModifier = System.Convert.ToSingle(enemyAttributes.GetNamedItem("yModifier").Value);
+                        yModifier = System.Convert.ToSingle(enemyAttributes.GetNamedItem("yModifier").Value, CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -93,11 +94,11 @@ public class WaveConfigMaker
                     secondRepeatTimes = System.Convert.ToInt16(enemyAttributes.GetNamedItem("secondRepeatTimes").Value);
                     if (enemyAttributes.GetNamedItem("secondXModifier") != null)
                     {
-                        secondXModifier = System.Convert.ToSingle(enemyAttributes.GetNamedItem("secondXModifier").Value);
+                        secondXModifier = System.Convert.ToSingle(enemyAttributes.GetNamedItem("secondXModifier").Value, CultureInfo.InvariantCulture);
                     }
                     if (enemyAttributes.GetNamedItem("secondYModifier") != null)
                     {
-                        secondYModifier = System.Convert.ToSingle(enemyAttributes.GetNamedItem("secondYModifier").Value);
+                        secondYModifier = System.Convert.ToSingle(enemyAttributes.GetNamedItem("secondYModifier").Value, CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -145,12 +146,12 @@ public class WaveConfigMaker
 
         if (enemyAttributes.GetNamedItem("missileEverySeconds") != null)
         {
-            enemy.missileEverySecond = System.Convert.ToSingle(enemyAttributes.GetNamedItem("missileEverySeconds").Value);
+            enemy.missileEverySecond = System.Convert.ToSingle(enemyAttributes.GetNamedItem("missileEverySeconds").Value, CultureInfo.InvariantCulture);
         }
 
         if (enemyAttributes.GetNamedItem("missileHealth") != null)
         {
-            enemy.missileHealth = System.Convert.ToSingle(enemyAttributes.GetNamedItem("missileHealth").Value);
+            enemy.missileHealth = System.Convert.ToSingle(enemyAttributes.GetNamedItem("missileHealth").Value, CultureInfo.InvariantCulture);
             // Replaces missileHealth only when the XML sets one, so enemies without the attribute
             // keep -1.
             if (godMode)
@@ -195,7 +196,7 @@ public class WaveConfigMaker
         enemy.name = enemyAttributes.GetNamedItem("name").Value;
         // The lookup key is "stars." followed by the raw name attribute.
         enemy.displayName = I18N.Instance.Get("stars." + enemy.name);
-        enemy.health = System.Convert.ToSingle(enemyAttributes.GetNamedItem("health").Value);
+        enemy.health = System.Convert.ToSingle(enemyAttributes.GetNamedItem("health").Value, CultureInfo.InvariantCulture);
         // Must stay after the boss attribute is read, or a boss would get the 0.1 health of a
         // normal enemy.
         if (godMode)
@@ -214,15 +215,15 @@ public class WaveConfigMaker
         }
         if (enemyAttributes.GetNamedItem("shootDelay") != null)
         {
-            enemy.shootDelay = System.Convert.ToSingle(enemyAttributes.GetNamedItem("shootDelay").Value);
+            enemy.shootDelay = System.Convert.ToSingle(enemyAttributes.GetNamedItem("shootDelay").Value, CultureInfo.InvariantCulture);
         }
         if (enemyAttributes.GetNamedItem("delayStart") != null)
         {
-            enemy.delayStart = System.Convert.ToSingle(enemyAttributes.GetNamedItem("delayStart").Value);
+            enemy.delayStart = System.Convert.ToSingle(enemyAttributes.GetNamedItem("delayStart").Value, CultureInfo.InvariantCulture);
         }
         if (enemyAttributes.GetNamedItem("delayRestart") != null)
         {
-            enemy.delayRestart = System.Convert.ToSingle(enemyAttributes.GetNamedItem("delayRestart").Value);
+            enemy.delayRestart = System.Convert.ToSingle(enemyAttributes.GetNamedItem("delayRestart").Value, CultureInfo.InvariantCulture);
         }
         if (enemyAttributes.GetNamedItem("useColour") != null)
         {
@@ -272,16 +273,16 @@ public class WaveConfigMaker
                 // lazerToX is set.
                 if (movementAttributes.GetNamedItem("standTime") != null)
                 {
-                    md = new MovementDestination(System.Convert.ToSingle(movementAttributes.GetNamedItem("standTime").Value));
+                    md = new MovementDestination(System.Convert.ToSingle(movementAttributes.GetNamedItem("standTime").Value, CultureInfo.InvariantCulture));
 
                     if (movementAttributes.GetNamedItem("lazerToX") != null)
                     {
                         enemy.hasLazer = true;
                         md.hasLazerCoordinates = true;
-                        float lazerX = System.Convert.ToSingle(movementAttributes.GetNamedItem("lazerToX").Value);
+                        float lazerX = System.Convert.ToSingle(movementAttributes.GetNamedItem("lazerToX").Value, CultureInfo.InvariantCulture);
                         lazerX += xModifier * firstCounter * modifySecond;
                         md.lazerToX = lazerX;
-                        md.lazerToY = System.Convert.ToSingle(movementAttributes.GetNamedItem("lazerToY").Value);
+                        md.lazerToY = System.Convert.ToSingle(movementAttributes.GetNamedItem("lazerToY").Value, CultureInfo.InvariantCulture);
                     }
 
                     if (movementAttributes.GetNamedItem("shoot") != null)
@@ -304,8 +305,8 @@ public class WaveConfigMaker
                     // x and y are required on a moving node. For example, x=2, xModifier=1.5 and
                     // firstCounter=2 give 5, and adding secondCounter=3 with secondXModifier=0.5
                     // makes it 6.5.
-                    float x = System.Convert.ToSingle(movementAttributes.GetNamedItem("x").Value);
-                    float y = System.Convert.ToSingle(movementAttributes.GetNamedItem("y").Value);
+                    float x = System.Convert.ToSingle(movementAttributes.GetNamedItem("x").Value, CultureInfo.InvariantCulture);
+                    float y = System.Convert.ToSingle(movementAttributes.GetNamedItem("y").Value, CultureInfo.InvariantCulture);
                     x += xModifier * firstCounter * modifySecond;
                     y += yModifier * firstCounter * modifySecond;
                     if (secondCounter > 0)
@@ -316,7 +317,7 @@ public class WaveConfigMaker
                     float seconds = 0;
                     if (movementAttributes.GetNamedItem("seconds") != null)
                     {
-                        seconds = System.Convert.ToSingle(movementAttributes.GetNamedItem("seconds").Value);
+                        seconds = System.Convert.ToSingle(movementAttributes.GetNamedItem("seconds").Value, CultureInfo.InvariantCulture);
                     }
 
                     // The seconds value is stored in speed, and a missing value means 0.
@@ -333,9 +334,9 @@ public class WaveConfigMaker
                     {
                         enemy.hasLazer = true;
                         md.hasLazerCoordinates = true;
-                        md.lazerToX = System.Convert.ToSingle(movementAttributes.GetNamedItem("lazerToX").Value);
-                        md.lazerToY = System.Convert.ToSingle(movementAttributes.GetNamedItem("lazerToY").Value);
-                        md.lazerTime = System.Convert.ToSingle(movementAttributes.GetNamedItem("lazerTime").Value);
+                        md.lazerToX = System.Convert.ToSingle(movementAttributes.GetNamedItem("lazerToX").Value, CultureInfo.InvariantCulture);
+                        md.lazerToY = System.Convert.ToSingle(movementAttributes.GetNamedItem("lazerToY").Value, CultureInfo.InvariantCulture);
+                        md.lazerTime = System.Convert.ToSingle(movementAttributes.GetNamedItem("lazerTime").Value, CultureInfo.InvariantCulture);
                     }
                 }
 

@@ -189,7 +189,11 @@ public class HeroTests : Harness
         EnemyBulletOnTheHero();
         Assert.Equal(0.5f, (float)Field(Hero.HeroHealth, "currentShields"));
         Assert.Equal(full, Hero.HeroHealth.CurrentHealth);
-        Assert.Equal(4, Object.FindObjectsOfType<SeekingProjectile>().Length);
+        var seeking = Object.FindObjectsOfType<SeekingProjectile>();
+        Assert.Equal(4, seeking.Length);
+        var from = seeking.Select(p => p.transform.position).ToArray();
+        Run("wait 0.1");
+        Assert.All(seeking.Zip(from), p => Assert.NotEqual(p.Second, p.First.transform.position));
         EnemyBulletOnTheHero();
         Assert.Equal(0.5f, (float)Field(Hero.HeroHealth, "currentShields"));
         Run("wait 1");

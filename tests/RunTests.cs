@@ -6,10 +6,12 @@ using Xunit;
 
 public class RunTests : Harness
 {
-    /// <summary>The game scene as the host builds it, through the boss's taunt into the first room.</summary>
-    protected void StartRun(System.Action beforeStart = null)
+    /// <summary>The game scene as the host builds it, through the boss's taunt into the first room;
+    /// the game itself runs in the culture given, if any.</summary>
+    protected void StartRun(System.Action beforeStart = null, string culture = null)
     {
         Start("1", beforeStart: beforeStart);
+        if (culture != null) System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(culture);
         Run("wait 5");
         while (Game.CurrentGamePhase == GamePhase.TauntScene) Run("click continueBtn");
         Run("wait 3");
@@ -101,6 +103,16 @@ public class RunTests : Harness
         var drops = config.WaveConfigs.SelectMany(w => w.EnemyConfigs).Concat(config.BossConfig.EnemyConfigs).Sum(e => e.ItemsToDrop.Count + e.RefillsToDrop.Count);
         Assert.True(drops > 0);
         Assert.True(config.BossConfig.EnemyConfigs[0].IsBoss);
+
+        int onLastEnemies = 0;
+        foreach (var level in generator.levels)
+        {
+            config = new LevelConfig();
+            config.GenerateLevelConfig(level, 1, 1, 0, false, false);
+            var last = config.WaveConfigs.Where(w => w.EnemyConfigs.Count > 1).Select(w => w.EnemyConfigs.Last());
+            onLastEnemies += last.Sum(e => e.ItemsToDrop.Count + e.RefillsToDrop.Count);
+        }
+        Assert.True(onLastEnemies > 0);
     }
 
     [Fact]
@@ -273,16 +285,22 @@ public class RunTests : Harness
     }
 
     [Fact]
-    public void DeveloperRoomForcesTheRoomFileAndRandomLootDropsItems()
+    public void DeveloperRoomForcesTheRoomFileAndRandomLootDropsItemsOnADeviceWithADecimalComma()
     {
-        StartRun(() =>
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        try
         {
-            ApplicationModel.DevInput.Room = "7";
-            ApplicationModel.DevInput.GenerateRandomLoot = true;
-            ApplicationModel.DevInput.GenerateMoreRandomLoot = true;
-        });
+            StartRun(() =>
+            {
+                ApplicationModel.DevInput.Room = "7";
+                ApplicationModel.DevInput.GenerateRandomLoot = true;
+                ApplicationModel.DevInput.GenerateMoreRandomLoot = true;
+            }, "de-DE");
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
         Assert.Equal(7, Game.forceLoadMinionFile);
         Assert.Contains("GameCenter: all achievements reset", Log);
         Assert.True(Object.FindObjectsOfType<Item>().Length >= 4);
+        Assert.Contains(Game.AliveEnemies.SelectMany(e => e.enemyConfig.movementDestinations), d => Mathf.Abs(d.x) == 1.5f);
     }
 }
