@@ -19,7 +19,6 @@ public class LoginController : MonoBehaviour
         Debug.Log("HealthCheck: " + www.error);
         // The local success flag is unused; the result is passed only through the callback.
         callback(www.error == null);
-        www.Dispose();
     }
 
     /// <summary>
