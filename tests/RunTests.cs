@@ -7,14 +7,19 @@ using Xunit;
 public class RunTests : Harness
 {
     /// <summary>The game scene as the host builds it, through the boss's taunt into the first room;
-    /// the game itself runs in the culture given, if any.</summary>
+    /// that start runs in the culture given, if any.</summary>
     protected void StartRun(System.Action beforeStart = null, string culture = null)
     {
         Start("1", beforeStart: beforeStart);
+        var hostCulture = System.Globalization.CultureInfo.CurrentCulture;
         if (culture != null) System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(culture);
-        Run("wait 5");
-        while (Game.CurrentGamePhase == GamePhase.TauntScene) Run("click continueBtn");
-        Run("wait 3");
+        try
+        {
+            Run("wait 5");
+            while (Game.CurrentGamePhase == GamePhase.TauntScene) Run("click continueBtn");
+            Run("wait 3");
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = hostCulture; }
     }
 
     static void KillAll()
@@ -287,17 +292,12 @@ public class RunTests : Harness
     [Fact]
     public void DeveloperRoomForcesTheRoomFileAndRandomLootDropsItemsOnADeviceWithADecimalComma()
     {
-        var culture = System.Globalization.CultureInfo.CurrentCulture;
-        try
+        StartRun(() =>
         {
-            StartRun(() =>
-            {
-                ApplicationModel.DevInput.Room = "7";
-                ApplicationModel.DevInput.GenerateRandomLoot = true;
-                ApplicationModel.DevInput.GenerateMoreRandomLoot = true;
-            }, "de-DE");
-        }
-        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            ApplicationModel.DevInput.Room = "7";
+            ApplicationModel.DevInput.GenerateRandomLoot = true;
+            ApplicationModel.DevInput.GenerateMoreRandomLoot = true;
+        }, "de-DE");
         Assert.Equal(7, Game.forceLoadMinionFile);
         Assert.Contains("GameCenter: all achievements reset", Log);
         Assert.True(Object.FindObjectsOfType<Item>().Length >= 4);

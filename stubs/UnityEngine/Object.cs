@@ -191,7 +191,7 @@ namespace UnityEngine
 		[NonSerialized] internal List<Coroutine> routines = new List<Coroutine>();
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public Coroutine StartCoroutine(string methodName) { var c = StartCoroutine((IEnumerator)GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(this, null)); c.methodName = methodName; return c; }
+		public Coroutine StartCoroutine(string methodName) { var c = StartCoroutine((IEnumerator)Messages.Find(GetType(), methodName, 0).Invoke(this, null)); c.methodName = methodName; return c; }
 		public void StopCoroutine(string methodName) { foreach (var c in routines) if (c.methodName == methodName) c.done = true; }
 		public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
 		public void StopAllCoroutines() { foreach (var c in routines) c.done = true; routines.Clear(); }
