@@ -1,4 +1,4 @@
-using ProMouseDll;
+using ProMouse_DLL;
 using UnityEngine;
 
 public class BouncingProjectiles : OneTimeActiveItem

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class HeroActiveItem : MonoBehaviour {
-    private float doubleTapDuration;
+    private float lastTapEndTime;
 
     private void Update() {
         HandleDoubleTap();
@@ -12,13 +12,13 @@ public class HeroActiveItem : MonoBehaviour {
         if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Ended) {
             // Two touch ends within 0.3 s count as a double tap. The time is stored on every end,
             // so a third quick tap also counts.
-            if (Time.time < doubleTapDuration + 0.3f) {
+            if (Time.time < lastTapEndTime + 0.3f) {
                 doubleTap = true;
             }
-            doubleTapDuration = Time.time;
+            lastTapEndTime = Time.time;
         }
 
-        // The item fires only in the Ground phase; taps in other phases still update the timer.
+        // The item fires only in the Playing phase; taps in other phases still update the timer.
         if (doubleTap && GameController.Instance.CurrentGamePhase == GamePhase.Playing) {
             HeroController.Instance.TriggerActiveItem();
         }

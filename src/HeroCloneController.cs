@@ -49,15 +49,15 @@ public class HeroCloneController : MonoBehaviour {
         // index 3 is offset by 3 half-widths and index 1 by one.
         if (CloneIndex == 1 || CloneIndex == 2) stackModifier = 0;
 
-        var lazerWidth = spriteRenderer.bounds.size.x / 2f * (Mathf.CeilToInt(CloneIndex / 2f) + stackModifier);
-        var heroWidth = heroController.spriteRenderer.bounds.size.x / 2f + spacingModifier + lazerWidth;
+        var stackOffset = spriteRenderer.bounds.size.x / 2f * (Mathf.CeilToInt(CloneIndex / 2f) + stackModifier);
+        var offsetX = heroController.spriteRenderer.bounds.size.x / 2f + spacingModifier + stackOffset;
 
-        heroWidth *= positionModifier;
+        offsetX *= positionModifier;
 
         // The target is 0.2 below the hero. Inside FixedUpdate, Time.deltaTime returns the fixed
         // step, so the speed is per physics tick.
         transform.position = Vector3.MoveTowards(transform.position,
-            new Vector3(heroController.gameObject.transform.position.x + heroWidth,
+            new Vector3(heroController.gameObject.transform.position.x + offsetX,
                 heroController.gameObject.transform.position.y - 0.2f),
             heroController.MoveSpeed.Amount * Time.deltaTime);
     }
@@ -106,10 +106,10 @@ public class HeroCloneController : MonoBehaviour {
                     var newShell = heroController.HeroShoot.shellPrefab.Spawn(lazerSpawn.position, Quaternion.identity);
                     newShell.GetComponent<Rigidbody2D>().isKinematic = false;
 
-                    var force = new Vector2(Random.Range(0.5f, 1f), Random.Range(3.2f, 3.5f));
+                    var velocity = new Vector2(Random.Range(0.5f, 1f), Random.Range(3.2f, 3.5f));
                     var shellRigidbody = newShell.GetComponent<Rigidbody2D>();
 
-                    shellRigidbody.velocity = force;
+                    shellRigidbody.velocity = velocity;
                     shellRigidbody.angularVelocity = Random.Range(-1000f, 1000f);
                     StartCoroutine(StopShellFalling(shellRigidbody));
                 }

@@ -204,7 +204,7 @@ public class HeroController : HitIndicatorBase
     }
 
     /// <summary>
-    /// Acts only while alive, in the Run phase and with an item held. The trigger visual shows only
+    /// Acts only while alive, in the Playing phase and with an item held. The trigger visual shows only
     /// when the item reports it is triggerable, but Trigger is called either way.
     /// </summary>
     public void TriggerActiveItem()
@@ -465,7 +465,7 @@ public class HeroController : HitIndicatorBase
 
         var spriteSize = spriteRenderer.bounds.size;
         var w = spriteSize.x;
-        var h = spriteRenderer.bounds.size.y;
+        var h = spriteSize.y;
 
         if (GameController.IsLeftOutOfViewport(new Vector2(moveTo.x - w/2, moveTo.y)))
         {
@@ -590,8 +590,8 @@ public class HeroController : HitIndicatorBase
 
     public void HideSpeechBubble()
     {
-        // Only fires the hide animation; the object is presumably deactivated by that animation,
-        // since activeSelf gates new bubbles.
+        // Only fires the hide animation; its end calls HeroSpeechBubbleController.DisableMe, which
+        // deactivates the bubble, since activeSelf gates new bubbles.
         heroSpeechBubbleAnim.SetTrigger("hide");
     }
 

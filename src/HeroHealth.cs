@@ -36,7 +36,6 @@ public class HeroHealth : Healthable
 	private float nextDamage;
 	private GameObject NewHeartPlaceholder { get; set; }
 	private GameObject NewShieldPlaceholder { get; set; }
-	private GameObject NewPassivePlaceholder { get; set; }
 
 	private ResurrectItem itemForResurrection;
 
@@ -223,7 +222,7 @@ public class HeroHealth : Healthable
 	{
 		for (int i = 0; i < HeartList.Count; i++)
 		{
-			Destroy(HeartList[i].transform.gameObject);
+			Destroy(HeartList[i].gameObject);
 		}
 		HeartList.Clear();
 

@@ -171,9 +171,8 @@ public class HeroLoot : MonoBehaviour
 					// the hero keeps it as LootedActiveItem.
 					other.gameObject.transform.position = new Vector3(-100, -100);
 
-					var tempSprite = sprite;
-					HeroController.Instance.activeItemGreyUI.sprite = tempSprite;
-					HeroController.Instance.activeItemUI.sprite = tempSprite;
+					HeroController.Instance.activeItemGreyUI.sprite = sprite;
+					HeroController.Instance.activeItemUI.sprite = sprite;
 					HeroController.Instance.activeItemGreyUI.color = new Color(HeroController.Instance.activeItemGreyUI.color.r, HeroController.Instance.activeItemGreyUI.color.g, HeroController.Instance.activeItemGreyUI.color.b, 1);
 					HeroController.Instance.activeItemUI.color = new Color(HeroController.Instance.activeItemUI.color.r, HeroController.Instance.activeItemUI.color.g, HeroController.Instance.activeItemUI.color.b, 1);
 					HeroController.Instance.activeItemTriggerImage.sprite = sprite;

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Equationator;
-using ProMouseDll;
+using ProMouse_DLL;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -236,13 +236,12 @@ public class HeroShoot : MonoBehaviour
                 audioSource.PlayOneShot(audioShoot);
                 muzzleAnim.SetBool("shoot", true);
 
-                // Level 1 plays the sound here and fires through DoubeShot rather than
-                // HandleShootInternal, so its two bullets share one sound. Levels 3 and 4 share
-                // shootIndex and rotation.
+                // Level 1 fires through DoubleShot rather than HandleShootInternal, so its two
+                // bullets share one sound. Levels 3 and 4 share shootIndex and rotation.
                 switch(ShootLevel) {
                     case (1):
                         ProduceShells(BulletCount);
-                        StartCoroutine(DoubeShot());
+                        StartCoroutine(DoubleShot());
                         break;
                     case (3):
                         HandleShootInternal(0.1f);
@@ -314,7 +313,7 @@ public class HeroShoot : MonoBehaviour
     /// Two bullets 0.1 apart, with the side that fires first chosen at random. A WaitForSeconds
     /// this short still resumes no earlier than the next frame.
     /// </summary>
-    private IEnumerator DoubeShot() {
+    private IEnumerator DoubleShot() {
         if(Random.Range(0f, 1f) > 0.5f) {
             GetProjectile(new Vector2(lazerSpawn.transform.position.x - 0.05f, lazerSpawn.transform.position.y),
                    DefaultLazerMovement);
@@ -335,21 +334,21 @@ public class HeroShoot : MonoBehaviour
     }
 
     /// <summary>
-    /// Fires count projectiles, one per frame, each with a random x drift within ±inaccurance.
+    /// Fires count projectiles, one per frame, each with a random x drift within ±inaccuracy.
     /// </summary>
-    private IEnumerator BurstShoot(int count, float inaccurance)
+    private IEnumerator BurstShoot(int count, float inaccuracy)
     {
-        yield return BurstShoot(count, inaccurance, lazerPrefab, HeroController.Instance.Damage.Amount,
+        yield return BurstShoot(count, inaccuracy, lazerPrefab, HeroController.Instance.Damage.Amount,
             DefaultLazerMovement.y);
     }
 
-    private IEnumerator BurstShoot(int count, float inaccurance, GameObject prefab, float damage,
+    private IEnumerator BurstShoot(int count, float inaccuracy, GameObject prefab, float damage,
         float movement)
     {
         for (int i = 0; i < count; i++)
         {
             GetProjectile(lazerSpawn.position,
-                new Vector2(Random.Range(-inaccurance, inaccurance), movement), prefab, damage);
+                new Vector2(Random.Range(-inaccuracy, inaccuracy), movement), prefab, damage);
             yield return null;
         }
     }
@@ -373,7 +372,7 @@ public class HeroShoot : MonoBehaviour
     /// </summary>
     private void ProduceShells(int count)
     {
-        for (int i = 0; i < BulletCount; i++)
+        for (int i = 0; i < count; i++)
         {
             var shell = shellPrefab.Spawn(lazerSpawn.position, Quaternion.identity);
             // Detaching the casing keeps it falling in world space until StopShellFalling

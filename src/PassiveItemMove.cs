@@ -33,8 +33,7 @@ public class PassiveItemMove : MonoBehaviour {
 	/// </summary>
 	public void MoveComplete () {
 		Destroy (HeroController.Instance.NewPassiveItemPlaceHolder);
-		Item item = GetComponent<Item> ();
-		PassiveItem passiveItem = (PassiveItem) item;
+		PassiveItem passiveItem = GetComponent<PassiveItem> ();
 		Sprite s = GetComponentInChildren<SpriteRenderer> ().sprite;
 		GameObject iconGO = GameObject.Instantiate<GameObject> (HeroController.Instance.passiveItemPrefab);
 		iconGO.GetComponent<UnityEngine.UI.Image> ().sprite = s;

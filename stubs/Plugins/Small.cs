@@ -62,7 +62,6 @@ namespace ProMouse_DLL
 	}
 }
 
-namespace ProMouseDll { static class Imported { } }
 namespace Equationator { static class Imported { } }
 namespace Boomlagoon.JSON { static class Imported { } }
 namespace Boomlagoon.Util { static class Imported { } }
