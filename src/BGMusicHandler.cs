@@ -12,7 +12,7 @@ public class BGMusicHandler : MonoBehaviour
     public AudioClip ressurectTrack;
     public AudioClip afterChuckFightTrack;
 
-    private AudioClip trackBeforeRessurect;
+    private AudioClip trackBeforeResurrect;
 
     void Awake()
     {
@@ -45,15 +45,15 @@ public class BGMusicHandler : MonoBehaviour
         Play(gameOverTrack, false);
     }
 
-    public void SwitchToRessurect()
+    public void SwitchToResurrect()
     {
-        trackBeforeRessurect = audioSource.clip;
+        trackBeforeResurrect = audioSource.clip;
         Play(ressurectTrack, false);
     }
 
-    public void SwitchBackFromRessurect()
+    public void SwitchBackFromResurrect()
     {
-        Play(trackBeforeRessurect, true);
+        Play(trackBeforeResurrect, true);
     }
 
     public void SwitchToAfterChuckFight()

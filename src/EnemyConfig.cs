@@ -35,7 +35,7 @@ public class EnemyConfig
 
     public bool flyInCurves;
 
-	public bool respawnatstart;
+	public bool respawnAtStart;
 
     public bool IsBoss { get; set; }
 

@@ -126,7 +126,7 @@ public class EnemyController : Healthable
     public AudioClip audioItemDrop;
 
     private EffectType lastHitEffect;
-    private bool dummyIsProjectile = false;
+    private bool isDefaultProjectileHit = false;
     private void Awake()
     {
         EnemyAnimator = new EnemyAnimator(enemyAnim);
@@ -339,7 +339,7 @@ public class EnemyController : Healthable
             this.moveToPosition.x = enemyConfig.movementDestinations[movementCounter].x;
             this.moveToPosition.y = enemyConfig.movementDestinations[movementCounter].y;
             this.moveToPosition.z = 0;
-            if (movementCounter == 0 && enemyConfig.respawnatstart)
+            if (movementCounter == 0 && enemyConfig.respawnAtStart)
             {
                 transform.position = moveToPosition;
             }
@@ -533,7 +533,7 @@ public class EnemyController : Healthable
                 }
 
                 // Advances to the next waypoint once the previous step ends. Linear steps end on
-                // arrival; stand steps end through addMovmentCounterAfterTime.
+                // arrival; stand steps end through addMovementCounterAfterTime.
                 if (!isMoving)
                 {
                     movementCounter++;
@@ -567,7 +567,7 @@ public class EnemyController : Healthable
                             }
                         }
 
-                        Invoke("addMovmentCounterAfterTime", standTime);
+                        Invoke("addMovementCounterAfterTime", standTime);
                     }
                     isMoving = true;
                 }
@@ -594,7 +594,7 @@ public class EnemyController : Healthable
                     else
                     {
                         // Fires once at the start of the stand. Clearing shootingSwitch stops
-                        // repeat calls every frame until addMovmentCounterAfterTime sets it again.
+                        // repeat calls every frame until addMovementCounterAfterTime sets it again.
                         if (enemyConfig.shootsAtPosition && enemyConfig.movementDestinations[movementCounter].shoot)
                         {
                             StartShooting();
@@ -665,7 +665,7 @@ public class EnemyController : Healthable
     /// Ends a stand step. It also turns off any active laser, so a laser lasts exactly the
     /// waypoint's standTime. It does nothing once the enemy is dead.
     /// </summary>
-    private void addMovmentCounterAfterTime()
+    private void addMovementCounterAfterTime()
     {
         if (!IsDead)
         {
@@ -748,7 +748,7 @@ public class EnemyController : Healthable
                     // for the hit it comes just before.
                     if (proj.Type == ProjectileType.Default)
                     {
-                        dummyIsProjectile = true;
+                        isDefaultProjectileHit = true;
                     }
 
                     Hit(b.Damage, effectType, other.gameObject);
@@ -765,7 +765,6 @@ public class EnemyController : Healthable
                 if (proj.ExplodeOnEnemyContact)
                 {
                     var go = ObjectPoolExtensions.Spawn(defaultExplosionEffect, transform.position, Quaternion.identity);
-                    var explosion = go.GetComponent<EnemyExplosion>();
                     go.GetComponent<Animator>().SetTrigger("explode");
                 }
             }
@@ -818,11 +817,11 @@ public class EnemyController : Healthable
     {
         if (this.IsBoss)
         {
-            if (!dummyIsProjectile)
-                damage = damage + (damage);
+            if (!isDefaultProjectileHit)
+                damage = damage + damage;
         }
 
-        dummyIsProjectile = false;
+        isDefaultProjectileHit = false;
 
         // A dead enemy plays no hit sound or effect and takes no further damage.
         if (this.IsDead) return;

@@ -13,7 +13,7 @@ public class ExtraLifeItem : ResurrectItem {
 	}
 
 	public override void DyingDone () {
-		GameController.Instance.HeroRessurects ();
+		GameController.Instance.HeroResurrects ();
 		HeroController.Instance.HeroAnimator.TriggerResurrect ();
 	}
 
@@ -21,6 +21,6 @@ public class ExtraLifeItem : ResurrectItem {
 		Used = true;
 		HeroHealth health = HeroController.Instance.HeroHealth;
 		health.Revive (health.TotalHealth, 1f, 0f);
-		GameController.Instance.HeroRessurected ();
+		GameController.Instance.HeroResurrected ();
 	}
 }

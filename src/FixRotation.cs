@@ -7,7 +7,6 @@ public class FixRotation : MonoBehaviour
     /// </summary>
     void LateUpdate()
     {
-        var q = Quaternion.identity;
-        transform.rotation = q;
+        transform.rotation = Quaternion.identity;
     }
 }

@@ -420,8 +420,8 @@ public class GameController : MonoBehaviour, OverlayObserver {
             // distinct passives are then taken from p1 through p28.
             var r = UnityEngine.Random.Range(1, 20);
 
-            var restored = ItemFactory.Instance.GetActiveItem("a" + r);
-            restored.transform.position = pos;
+            var activeItem = ItemFactory.Instance.GetActiveItem("a" + r);
+            activeItem.transform.position = pos;
 
             var itemIDs = new List<int>();
             for (var i = 1; i <= 28; i++) {
@@ -526,19 +526,19 @@ public class GameController : MonoBehaviour, OverlayObserver {
 		Vector2 pos = new Vector2(-1 + levelNo * 0.3f, rY);
 
 		for (var w = 0; w < levelConfig.BossConfig.EnemyConfigs.Count; w++) {
-			EnemyConfig s = levelConfig.BossConfig.EnemyConfigs[w];
+			EnemyConfig enemyConfig = levelConfig.BossConfig.EnemyConfigs[w];
 
-			if (s.ItemsToDrop.Count > 0) {
-				for (var p = 0; p < s.ItemsToDrop.Count; p++) {
+			if (enemyConfig.ItemsToDrop.Count > 0) {
+				for (var p = 0; p < enemyConfig.ItemsToDrop.Count; p++) {
 					pos.y = pos.y - 0.3f;
-					s.ItemsToDrop[p].transform.position = pos;
+					enemyConfig.ItemsToDrop[p].transform.position = pos;
 				}
 			}
 
-			if (s.RefillsToDrop.Count > 0) {
-				for (var p = 0; p < s.RefillsToDrop.Count; p++) {
+			if (enemyConfig.RefillsToDrop.Count > 0) {
+				for (var p = 0; p < enemyConfig.RefillsToDrop.Count; p++) {
 					pos.y = pos.y - 0.3f;
-					s.RefillsToDrop[p].transform.position = pos;
+					enemyConfig.RefillsToDrop[p].transform.position = pos;
 				}
 			}
 
@@ -550,18 +550,18 @@ public class GameController : MonoBehaviour, OverlayObserver {
 			WaveConfig w = levelConfig.WaveConfigs[i];
 
 			for (var j = 0; j < w.EnemyConfigs.Count; j++) {
-				EnemyConfig s = w.EnemyConfigs[j];
-				if (s.ItemsToDrop.Count > 0) {
-					for (var p = 0; p < s.ItemsToDrop.Count; p++) {
+				EnemyConfig enemyConfig = w.EnemyConfigs[j];
+				if (enemyConfig.ItemsToDrop.Count > 0) {
+					for (var p = 0; p < enemyConfig.ItemsToDrop.Count; p++) {
 						pos.y = pos.y - 0.3f;
-						s.ItemsToDrop[p].transform.position = pos;
+						enemyConfig.ItemsToDrop[p].transform.position = pos;
 					}
 				}
 
-				if (s.RefillsToDrop.Count > 0) {
-					for (var p = 0; p < s.RefillsToDrop.Count; p++) {
+				if (enemyConfig.RefillsToDrop.Count > 0) {
+					for (var p = 0; p < enemyConfig.RefillsToDrop.Count; p++) {
 						pos.y = pos.y - 0.3f;
-						s.RefillsToDrop[p].transform.position = pos;
+						enemyConfig.RefillsToDrop[p].transform.position = pos;
 					}
 				}
 			}
@@ -572,17 +572,17 @@ public class GameController : MonoBehaviour, OverlayObserver {
 		Level currLevel = LevelGenerator.Instance.levels [levelNo];
 		string txt = "\nCurrentLevel: " + (levelNo+1) + "\nbossNo: " + currLevel.fileNumber + "\n";
 		for (var w = 0; w < levelConfig.BossConfig.EnemyConfigs.Count; w++) {
-			EnemyConfig s = levelConfig.BossConfig.EnemyConfigs[w];
+			EnemyConfig enemyConfig = levelConfig.BossConfig.EnemyConfigs[w];
 
-			if (s.ItemsToDrop.Count > 0) {
-				for (var p = 0; p < s.ItemsToDrop.Count; p++) {
-					txt += "Drop: " + s.ItemsToDrop[p] + "\n";
+			if (enemyConfig.ItemsToDrop.Count > 0) {
+				for (var p = 0; p < enemyConfig.ItemsToDrop.Count; p++) {
+					txt += "Drop: " + enemyConfig.ItemsToDrop[p] + "\n";
 				}
 			}
 
-			if (s.RefillsToDrop.Count > 0) {
-				for (var p = 0; p < s.RefillsToDrop.Count; p++) {
-					txt += "Drop: " + s.RefillsToDrop[p] + "\n";
+			if (enemyConfig.RefillsToDrop.Count > 0) {
+				for (var p = 0; p < enemyConfig.RefillsToDrop.Count; p++) {
+					txt += "Drop: " + enemyConfig.RefillsToDrop[p] + "\n";
 				}
 			}
 
@@ -596,16 +596,16 @@ public class GameController : MonoBehaviour, OverlayObserver {
 			txt = (i+1) + " roomNo: " + w.fileNumber + "\n";
 
 			for (var j = 0; j < waveConfig.EnemyConfigs.Count; j++) {
-				EnemyConfig s = waveConfig.EnemyConfigs[j];
-				if (s.ItemsToDrop.Count > 0) {
-					for (var p = 0; p < s.ItemsToDrop.Count; p++) {
-						txt += "Drop: " + s.ItemsToDrop[p] + "\n";
+				EnemyConfig enemyConfig = waveConfig.EnemyConfigs[j];
+				if (enemyConfig.ItemsToDrop.Count > 0) {
+					for (var p = 0; p < enemyConfig.ItemsToDrop.Count; p++) {
+						txt += "Drop: " + enemyConfig.ItemsToDrop[p] + "\n";
 					}
 				}
 
-				if (s.RefillsToDrop.Count > 0) {
-					for (var p = 0; p < s.RefillsToDrop.Count; p++) {
-						txt += "Drop: " + s.RefillsToDrop[p] + "\n";
+				if (enemyConfig.RefillsToDrop.Count > 0) {
+					for (var p = 0; p < enemyConfig.RefillsToDrop.Count; p++) {
+						txt += "Drop: " + enemyConfig.RefillsToDrop[p] + "\n";
 					}
 				}
 
@@ -1157,12 +1157,12 @@ public class GameController : MonoBehaviour, OverlayObserver {
 		this.bgMusicHandler.SwitchToGameOver();
 	}
 
-	public void HeroRessurects() {
-		this.bgMusicHandler.SwitchToRessurect();
+	public void HeroResurrects() {
+		this.bgMusicHandler.SwitchToResurrect();
 	}
 
-	public void HeroRessurected() {
-		this.bgMusicHandler.SwitchBackFromRessurect();
+	public void HeroResurrected() {
+		this.bgMusicHandler.SwitchBackFromResurrect();
 	}
 
 	private void HandleNextRoom() {

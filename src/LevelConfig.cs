@@ -10,7 +10,7 @@ public class LevelConfig
     private bool foundPlacesForShootDrops;
     private bool firstOrSecond;
     private bool thirdOrFifth;
-    private bool sixtOrEight;
+    private bool sixthOrEighth;
     private bool ninthOr13th;
 
     public string TileDesign { get; private set; }
@@ -60,7 +60,7 @@ public class LevelConfig
             // level 1 about 80% of the time and on level 2 otherwise.
             firstOrSecond = Random.Range(0, 10) < 8;
             thirdOrFifth = Random.Range(0, 2) == 1;
-            sixtOrEight = Random.Range(0, 2) == 1;
+            sixthOrEighth = Random.Range(0, 2) == 1;
             ninthOr13th = Random.Range(0, 2) == 1;
         }
 
@@ -108,7 +108,7 @@ public class LevelConfig
 
         BossConfig = bossConfigMaker.GenerateWave(fileNoForBoss, difficulty, godMode);
         BossConfig.IsBoss = true;
-        // Passes the level number, so the odd and sixth level rule in addOnlyByPercantage applies
+        // Passes the level number, so the odd and sixth level rule in addOnlyByPercentage applies
         // to the boss by level.
         AddItemsToBoss(currentLevelNumber);
 
@@ -122,7 +122,7 @@ public class LevelConfig
     /// Always true on odd levels and on multiples of 6. Otherwise Range(1, 100) yields 1-99, so 33
     /// passes 32 of 99 values and 50 passes 49 of 99.
     /// </summary>
-    private bool addOnlyByPercantage(int currentLevelNumber, int percentage)
+    private bool addOnlyByPercentage(int currentLevelNumber, int percentage)
     {
         return (currentLevelNumber % 2 == 1) || (currentLevelNumber % 6 == 0) || (Random.Range(1, 100) < percentage);
     }
@@ -130,14 +130,14 @@ public class LevelConfig
     private void AddItemsToMinions(int currentLevelNumber, int difficulty)
     {
         List<GameObject> itemsToDrop = new List<GameObject>();
-        if (addOnlyByPercantage(currentLevelNumber, 33))
+        if (addOnlyByPercentage(currentLevelNumber, 33))
         {
             // If this roll fails, the list stays empty and passive items are appended to that
             // empty list.
             itemsToDrop = ItemFactory.Instance.GetActiveItemsForLevel();
         }
 
-        if (addOnlyByPercantage(currentLevelNumber, 50))
+        if (addOnlyByPercentage(currentLevelNumber, 50))
         {
             itemsToDrop.AddRange(ItemFactory.Instance.GetPassiveItemsForLevel());
         }
@@ -175,13 +175,13 @@ public class LevelConfig
                     }
                     break;
                 case 9:
-                    if (sixtOrEight)
+                    if (sixthOrEighth)
                     {
                         itemsToDrop.Add(ItemFactory.Instance.BuildShotModifier(HeroController.Instance.HeroShoot.ShootLevel));
                     }
                     break;
                 case 14:
-                    if (!sixtOrEight)
+                    if (!sixthOrEighth)
                     {
                         itemsToDrop.Add(ItemFactory.Instance.BuildShotModifier(HeroController.Instance.HeroShoot.ShootLevel));
                     }
@@ -192,14 +192,14 @@ public class LevelConfig
         // Heart containers and shields are always added. Hearts and half hearts each depend on
         // their own roll.
         List<GameObject> refillsToDrop = ItemFactory.Instance.GetHeartContainersForLevel();
-        if (addOnlyByPercantage(currentLevelNumber, 50))
+        if (addOnlyByPercentage(currentLevelNumber, 50))
         {
             refillsToDrop.AddRange(ItemFactory.Instance.GetHeartsForLevel());
         }
 
         refillsToDrop.AddRange(ItemFactory.Instance.GetShieldsForLevel());
 
-        if (addOnlyByPercantage(currentLevelNumber, 50))
+        if (addOnlyByPercentage(currentLevelNumber, 50))
         {
             refillsToDrop.AddRange(ItemFactory.Instance.GetHalfHeartsForLevel());
         }
@@ -224,25 +224,25 @@ public class LevelConfig
     private void AddItemsToBoss(int fileNumber)
     {
         List<GameObject> itemsToDrop = new List<GameObject>();
-        if (addOnlyByPercantage(fileNumber, 50))
+        if (addOnlyByPercentage(fileNumber, 50))
         {
             itemsToDrop = ItemFactory.Instance.GetActiveItemsForBoss();
         }
 
-        if (addOnlyByPercantage(fileNumber, 15))
+        if (addOnlyByPercentage(fileNumber, 15))
         {
             itemsToDrop.AddRange(ItemFactory.Instance.GetPassiveItemsForBoss());
         }
 
         List<GameObject> refillsToDrop = ItemFactory.Instance.GetHeartContainersForBoss();
-        if (addOnlyByPercantage(fileNumber, 50))
+        if (addOnlyByPercentage(fileNumber, 50))
         {
             refillsToDrop.AddRange(ItemFactory.Instance.GetHeartsForBoss());
         }
 
         refillsToDrop.AddRange(ItemFactory.Instance.GetShieldsForBoss());
 
-        if (addOnlyByPercantage(fileNumber, 50))
+        if (addOnlyByPercentage(fileNumber, 50))
         {
             refillsToDrop.AddRange(ItemFactory.Instance.GetHalfHeartsForBoss());
         }

@@ -168,7 +168,7 @@ public class LevelEditorObject : MonoBehaviour
 
 		// FileToLoad must be assigned; its text must be well-formed XML, or LoadXml throws.
 		xmlDoc.LoadXml (FileToLoad.text);
-		GameObject prefabEnemie = Resources.Load<GameObject> ("LevelEditor/Enemy");
+		GameObject prefabEnemy = Resources.Load<GameObject> ("LevelEditor/Enemy");
 		GameObject wayPointPrefab = Resources.Load<GameObject> ("LevelEditor/WayPoint");
 
 
@@ -178,7 +178,7 @@ public class LevelEditorObject : MonoBehaviour
 
 			XmlNode enemy = Enemies [i];
 			XmlAttributeCollection enemyAttributes = enemy.Attributes;
-			var enemyObj = Instantiate (prefabEnemie);
+			var enemyObj = Instantiate (prefabEnemy);
 
 			int subwave = 1;
 			if (enemyAttributes.GetNamedItem ("subwave") != null) {

@@ -149,14 +149,14 @@ public class LevelGenerator
         {
             Level level = levels[i];
 
-            int filenNumber = 0;
+            int fileNumber = 0;
             for (int j = 0; j < level.waves.Count; j++)
             {
                 // The first two levels take easy rooms in shuffled order with no wraparound, so
                 // together they may use at most 12 waves.
                 if (0 == i || 1 == i)
                 {
-                    filenNumber = 0 + easyRoomNumbers[easyIndex];
+                    fileNumber = 0 + easyRoomNumbers[easyIndex];
                     easyIndex++;
                 }
                 else
@@ -172,7 +172,7 @@ public class LevelGenerator
                         {
                             mediumIndex = 0;
                         }
-                        filenNumber = 300 + mediumRoomNumbers[mediumIndex];
+                        fileNumber = 300 + mediumRoomNumbers[mediumIndex];
                         mediumIndex++;
                     }
                 }
@@ -184,7 +184,7 @@ public class LevelGenerator
                 }
 
                 Wave wave = levels[i].waves[j];
-                wave.fileNumber = filenNumber;
+                wave.fileNumber = fileNumber;
             }
         }
     }

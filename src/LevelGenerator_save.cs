@@ -142,14 +142,14 @@ public class LevelGenerator_save
         {
             Level level = levels[i];
 
-            int filenNumber = 0;
+            int fileNumber = 0;
             for (int j = 0; j < level.waves.Count; j++)
             {
                 // The first two levels may use at most 12 waves in total, because easy rooms do
                 // not wrap.
                 if (0 == i || 1 == i)
                 {
-                    filenNumber = 0 + easyRoomNumbers[easyIndex];
+                    fileNumber = 0 + easyRoomNumbers[easyIndex];
                     easyIndex++;
                 }
                 else
@@ -165,7 +165,7 @@ public class LevelGenerator_save
                         {
                             mediumIndex = 0;
                         }
-                        filenNumber = 300 + mediumRoomNumbers[mediumIndex];
+                        fileNumber = 300 + mediumRoomNumbers[mediumIndex];
                         mediumIndex++;
                     }
                 }
@@ -177,7 +177,7 @@ public class LevelGenerator_save
                 }
 
                 Wave wave = levels[i].waves[j];
-                wave.fileNumber = filenNumber;
+                wave.fileNumber = fileNumber;
             }
         }
     }

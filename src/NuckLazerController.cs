@@ -26,7 +26,7 @@ public class NuckLazerController :  MonoBehaviour {
 	float                       nextBlink;
 	
 	float                     	damageRate = 0.25f;
-	float						lazerAnimatinoRate = 0.03f;
+	float						lazerAnimationRate = 0.03f;
 	float                     	blinkRate = 0.01f;
 	Vector2                   	startScale;
 
@@ -68,7 +68,7 @@ public class NuckLazerController :  MonoBehaviour {
 		lazerSprite.transform.localScale = new Vector2 (1, 468.1f);
 		lazerGlow.transform.localScale = new Vector2 (1, 233.33f);
 
-		PreFilleBullets();
+		PreFillBullets();
 	}
 
 	public void CreateNewBullet() {
@@ -84,11 +84,11 @@ public class NuckLazerController :  MonoBehaviour {
 	/// bullets are placed 0.2 apart. For example, container y 3 with MaximumScreen.y 5 gives
 	/// distance 8, so 21 bullets over 4 units.
 	/// </summary>
-	public void PreFilleBullets() {
+	public void PreFillBullets() {
 		int initBullets = 1;
 		float yDifference = Vector2.Distance(bulletsContainer.position, new Vector2 (bulletsContainer.position.x,-GameController.MaximumScreen.y));
-		int filleBullets = (int)Mathf.FloorToInt(yDifference/0.4f);
-		for (int i=0; i<=filleBullets; i++) {
+		int fillBullets = Mathf.FloorToInt(yDifference/0.4f);
+		for (int i=0; i<=fillBullets; i++) {
 			GameObject newBullet = energyBulletPrefab.Spawn();
 			newBullet.transform.SetParent (bulletsContainer);
 			newBullet.transform.localScale = Vector2.one;
@@ -107,7 +107,7 @@ public class NuckLazerController :  MonoBehaviour {
 			lazerSprite.transform.localScale = new Vector2(a,lazerSprite.transform.localScale.y);
 			energyBall.transform.localScale = new Vector2(a, energyBall.transform.localScale.y);
 			bulletsContainer.transform.localScale =  new Vector2 (a, bulletsContainer.transform.localScale.y) ;
-			nextLazerAnimation = Time.time + lazerAnimatinoRate;
+			nextLazerAnimation = Time.time + lazerAnimationRate;
 
 			// At 0.01 s the blink runs about every frame. Glow alpha stays between 0.8 and 1, and
 			// the lights between 3 and 7 out of 255.

@@ -50,7 +50,7 @@ public abstract class TimedItem : ActiveItem
 					InitCoolDown ();
 				// The dial fills during cooldown: with Duration 10 and cooldown 20, 15 seconds
 				// after trigger gives (15 - 10) / 20 = 0.25.
-				HeroController.Instance.activeItemUI.fillAmount = GetColldownPercent ();
+				HeroController.Instance.activeItemUI.fillAmount = GetCooldownPercent ();
 			}
 			//inactive
 			else if (LastTrigger + ItemConfig.Duration < Time.time && Time.time > LastTrigger + ItemConfig.Duration + HeroController.Instance.CoolDown.Amount && (isInCooldown || isActive)) {
@@ -146,7 +146,7 @@ public abstract class TimedItem : ActiveItem
 		return 1f;
 	}
 
-	public float GetColldownPercent ()
+	public float GetCooldownPercent ()
 	{
 		if (isInCooldown) {
 			// Divides by the cooldown amount, so a zero cooldown gives an unusable value.

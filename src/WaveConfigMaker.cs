@@ -141,7 +141,7 @@ public class WaveConfigMaker
 
         if (enemyAttributes.GetNamedItem("respawnatstart") != null)
         {
-            enemy.respawnatstart = System.Convert.ToBoolean(enemyAttributes.GetNamedItem("respawnatstart").Value);
+            enemy.respawnAtStart = System.Convert.ToBoolean(enemyAttributes.GetNamedItem("respawnatstart").Value);
         }
 
         if (enemyAttributes.GetNamedItem("missileEverySeconds") != null)
