@@ -59,7 +59,7 @@ public class ApplicationModel
         /// Call once per app launch; returns true when the prompt should be shown. With the
         /// interval at 10, the tenth launch after a reset returns true and restarts the count at 0.
         /// </summary>
-        public static bool AppOpenend()
+        public static bool AppOpened()
         {
             int appStarts = PlayerPrefs.GetInt("AppStarts", 0) + 1;
             bool popUpAgain = PlayerPrefs.GetInt("PopUpAgain", 1) == 1;

@@ -22,13 +22,13 @@ public class BackendService
     }
 
     public static bool useLocalServer = false;
-    public static bool userLANServer = false;
+    public static bool useLANServer = false;
 
     public static string GetBaseDomain()
     {
         if(useLocalServer)
         {
-            if(!userLANServer)
+            if(!useLANServer)
             {
                 return "http://localhost:8080/rest";
             }

@@ -101,8 +101,8 @@ public class CardsService
                 {
                     try
                     {
-                        var severVersion = GetServerVersion();
-                        var mergedVersion = Merge(FoundCards, severVersion);
+                        var serverVersion = GetServerVersion();
+                        var mergedVersion = Merge(FoundCards, serverVersion);
                         FoundCards = mergedVersion;
 
                         PushToLocal(FoundCards);

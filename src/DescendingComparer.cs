@@ -10,6 +10,6 @@ public class DescendingComparer : IComparer<float>
 
     public int Compare(float a, float b)
     {
-        return (b).CompareTo(a);
+        return b.CompareTo(a);
     }
 }

@@ -83,9 +83,7 @@ public class FileAccessUtil {
 
         // Every call runs the lookup, logs and checks the folder, so callers in a tight loop pay
         // this cost per file operation.
-        string retval = string.Empty;
-
-        retval = PlatformPath.GetPersistentPath();
+        string retval = PlatformPath.GetPersistentPath();
         Debug.Log("FileAccessUtil -> GetBasePath: Will go with " + retval);
 
 

@@ -44,7 +44,7 @@ class SteamManager : MonoBehaviour
     /// Static so it outlives the instance; it is set only after Init and the leaderboard lookup
     /// have been started.
     /// </summary>
-    protected static bool s_EverInialized = false;
+    protected static bool s_EverInitialized = false;
 
     static SteamManager s_instance;
 
@@ -82,7 +82,7 @@ class SteamManager : MonoBehaviour
             }
             s_instance = this;
 
-            if (s_EverInialized)
+            if (s_EverInitialized)
             {
                 // This is almost always an error.
                 // The most common case where this happens is when SteamManager gets destroyed because of Application.Quit(),
@@ -155,7 +155,7 @@ class SteamManager : MonoBehaviour
             LeaderboardFindResult.Set(resultHandle, null);
 
             // A failed Init returns above, so this stays false and Shutdown is skipped.
-            s_EverInialized = true;
+            s_EverInitialized = true;
         }
     }
 
