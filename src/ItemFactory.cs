@@ -66,17 +66,17 @@ public class ItemFactory {
 		XmlNodeList itemNodes = xmlDoc.GetElementsByTagName ("item");
 
 		foreach (XmlNode itemNode in itemNodes) {
-			XmlAttributeCollection atrributes = itemNode.Attributes;
+			XmlAttributeCollection attributes = itemNode.Attributes;
 			ActiveItemConfig itemConfig = new ActiveItemConfig ();
 			// Texts are looked up by key: id "bomb" reads "item_bomb_name" and "item_bomb_text".
-			itemConfig.Name = I18N.Instance.Get ("item_" + atrributes.GetNamedItem ("id").Value + "_name");
-			itemConfig.ID = atrributes.GetNamedItem ("id").Value;
-			itemConfig.Prefab = atrributes.GetNamedItem ("prefab").Value;
-			itemConfig.Text = I18N.Instance.Get ("item_" + atrributes.GetNamedItem ("id").Value + "_text");
-			itemConfig.Damage = System.Convert.ToSingle (atrributes.GetNamedItem ("dmg").Value, CultureInfo.InvariantCulture);
-			itemConfig.Cooldown = System.Convert.ToSingle (atrributes.GetNamedItem ("cooldown").Value, CultureInfo.InvariantCulture);
-			itemConfig.Duration = System.Convert.ToSingle (atrributes.GetNamedItem ("duration").Value, CultureInfo.InvariantCulture);
-			itemConfig.Ranking = System.Convert.ToInt32 (atrributes.GetNamedItem ("ranking").Value);
+			itemConfig.Name = I18N.Instance.Get ("item_" + attributes.GetNamedItem ("id").Value + "_name");
+			itemConfig.ID = attributes.GetNamedItem ("id").Value;
+			itemConfig.Prefab = attributes.GetNamedItem ("prefab").Value;
+			itemConfig.Text = I18N.Instance.Get ("item_" + attributes.GetNamedItem ("id").Value + "_text");
+			itemConfig.Damage = System.Convert.ToSingle (attributes.GetNamedItem ("dmg").Value, CultureInfo.InvariantCulture);
+			itemConfig.Cooldown = System.Convert.ToSingle (attributes.GetNamedItem ("cooldown").Value, CultureInfo.InvariantCulture);
+			itemConfig.Duration = System.Convert.ToSingle (attributes.GetNamedItem ("duration").Value, CultureInfo.InvariantCulture);
+			itemConfig.Ranking = System.Convert.ToInt32 (attributes.GetNamedItem ("ranking").Value);
 			activeItems.Add (itemConfig);
 		}
 	}
@@ -87,13 +87,13 @@ public class ItemFactory {
 		XmlNodeList itemNodes = xmlDoc.GetElementsByTagName ("item");
 
 		foreach (XmlNode itemNode in itemNodes) {
-			XmlAttributeCollection atrributes = itemNode.Attributes;
+			XmlAttributeCollection attributes = itemNode.Attributes;
 			ItemConfig itemConfig = new ItemConfig ();
-			itemConfig.Name = I18N.Instance.Get ("item_" + atrributes.GetNamedItem ("id").Value + "_name");
-			itemConfig.ID = atrributes.GetNamedItem ("id").Value;
-			itemConfig.Prefab = atrributes.GetNamedItem ("prefab").Value;
-			itemConfig.Ranking = System.Convert.ToInt32 (atrributes.GetNamedItem ("ranking").Value);
-			itemConfig.Text = I18N.Instance.Get ("item_" + atrributes.GetNamedItem ("id").Value + "_text").ToUpper (); // All passive item texts should be written in big letters anyway
+			itemConfig.Name = I18N.Instance.Get ("item_" + attributes.GetNamedItem ("id").Value + "_name");
+			itemConfig.ID = attributes.GetNamedItem ("id").Value;
+			itemConfig.Prefab = attributes.GetNamedItem ("prefab").Value;
+			itemConfig.Ranking = System.Convert.ToInt32 (attributes.GetNamedItem ("ranking").Value);
+			itemConfig.Text = I18N.Instance.Get ("item_" + attributes.GetNamedItem ("id").Value + "_text").ToUpper (); // All passive item texts should be written in big letters anyway
 			passiveItems.Add (itemConfig);
 		}
 	}

@@ -22,9 +22,7 @@ public class WaveConfigMaker
     public WaveConfig GenerateWave(int number, int difficulty, bool godMode)
     {
         string file = getFilePrefix() + getDifficultyPath(difficulty) + "/level" + number;
-        TextAsset tmp = Resources.Load<TextAsset>(file);
-
-        return CreateEnemyWave(tmp, godMode);
+        return CreateEnemyWave(Resources.Load<TextAsset>(file), godMode);
     }
 
     private WaveConfig CreateEnemyWave(TextAsset enemyConfig, bool godMode)
