@@ -204,8 +204,8 @@ public class HeroController : HitIndicatorBase
     }
 
     /// <summary>
-    /// Acts only while alive, in the Playing phase and with an item held. The trigger visual shows only
-    /// when the item reports it is triggerable, but Trigger is called either way.
+    /// Acts only while alive, in the Playing phase and with an item held. The trigger visual shows
+    /// only when the item reports it is triggerable, but Trigger is called either way.
     /// </summary>
     public void TriggerActiveItem()
     {
